@@ -1,0 +1,12 @@
+namespace RALVAVIK.Lib.Database
+{
+    /// <summary>
+    /// Database server kinds; Unknown is the first value.
+    /// </summary>
+    public enum SQLServerType
+    {
+        Unknown,
+        MySQL,
+        MsSQL
+    }
+}

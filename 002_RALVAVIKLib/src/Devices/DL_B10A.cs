@@ -4,7 +4,7 @@ using System.Linq;
 using RALVAVIK.Lib.Comm;
 using RALVAVIK.Lib.Comm.Modbus;
 
-using RALVAVIK.Lib.Devices.B10.B10VM;
+using static RALVAVIK.Lib.Devices.B10.B10VM;
 
 namespace RALVAVIK.Lib.Devices
 {

@@ -154,10 +154,10 @@ namespace RALVAVIK.Lib.Devices
         // *****************************
         // --- constructor
         // *****************************
-        public DL_B3x(byte yModbus_No, int hRegSize, int iRegSize, int TC9_startingAddr)
-            : base(yModbus_No, hRegSize, iRegSize)
+        public DL_B3x(byte yModbus_No, int hreg_maxlength, int default_length, int preset_first_addr)
+            : base(yModbus_No, hreg_maxlength, default_length)
         {
-            tc9_startingAddr = TC9_startingAddr;
+            tc9_startingAddr = preset_first_addr;
         }
     }
 }

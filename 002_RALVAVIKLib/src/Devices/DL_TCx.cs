@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using RALVAVIK.Lib.Comm;
 using RALVAVIK.Lib.Comm.Modbus;
-using RALVAVIK.Lib.Files;
 
 namespace RALVAVIK.Lib.Devices
 {

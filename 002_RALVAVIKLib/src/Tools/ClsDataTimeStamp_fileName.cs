@@ -9,7 +9,7 @@ namespace RALVAVIK.Lib.Tools
         {
             // Uses the same mode as the MySQL form, so only the underscore separator distinguishes
             // this stamp.
-            ClsDateTimeStamp objDTS = new ClsDateTimeStamp(DateTimeMode.MySQLform);
+            ClsDateTimeStamp objDTS = new ClsDateTimeStamp(DateTimeMode_enum.MySQLform);
             objDTS.Calculate(xDate);
             return objDTS.DateStamp + "_" + objDTS.TimeStamp;
         }

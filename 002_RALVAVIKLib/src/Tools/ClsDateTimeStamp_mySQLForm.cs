@@ -8,7 +8,7 @@ namespace RALVAVIK.Lib.Tools
         public static string GetDateTimeStamp(DateTime xDate)
         {
             // A fresh instance per call keeps calls independent of each other.
-            ClsDateTimeStamp objDTS = new ClsDateTimeStamp(DateTimeMode.MySQLform);
+            ClsDateTimeStamp objDTS = new ClsDateTimeStamp(DateTimeMode_enum.MySQLform);
             objDTS.Calculate(xDate);
             // The date and time parts are concatenated with no separator between them.
             return objDTS.DateStamp + objDTS.TimeStamp;
@@ -16,7 +16,7 @@ namespace RALVAVIK.Lib.Tools
 
         public static string GetDateStamp(DateTime xDate)
         {
-            ClsDateTimeStamp objDTS = new ClsDateTimeStamp(DateTimeMode.MySQLform);
+            ClsDateTimeStamp objDTS = new ClsDateTimeStamp(DateTimeMode_enum.MySQLform);
             objDTS.Calculate(xDate);
             return objDTS.DateStamp;
         }

@@ -8,14 +8,14 @@ namespace RALVAVIK.Lib.Tools
         public static string GetDateTimeStamp(DateTime xDate)
         {
             // Each call builds its own instance, so concurrent calls share no state.
-            ClsDateTimeStamp objDTS = new ClsDateTimeStamp(DateTimeMode.ShortForm);
+            ClsDateTimeStamp objDTS = new ClsDateTimeStamp(DateTimeMode_enum.ShortForm);
             objDTS.Calculate(xDate);
             return objDTS.DateTimeStamp;
         }
 
         public static string GetDateStamp(DateTime xDate)
         {
-            ClsDateTimeStamp objDTS = new ClsDateTimeStamp(DateTimeMode.ShortForm);
+            ClsDateTimeStamp objDTS = new ClsDateTimeStamp(DateTimeMode_enum.ShortForm);
             objDTS.Calculate(xDate);
             return objDTS.DateStamp;
         }

@@ -7,7 +7,7 @@ namespace RALVAVIK.Lib.Tools
     {
         public static string GetDateTimeStamp(DateTime xDate)
         {
-            ClsDateTimeStamp objDTS = new ClsDateTimeStamp(DateTimeMode.StandardForm);
+            ClsDateTimeStamp objDTS = new ClsDateTimeStamp(DateTimeMode_enum.StandardForm);
             objDTS.Calculate(xDate);
             // Date and time parts are joined with a single space.
             return objDTS.DateStamp + " " + objDTS.TimeStamp;
@@ -15,7 +15,7 @@ namespace RALVAVIK.Lib.Tools
 
         public static string GetDateStamp(DateTime xDate)
         {
-            ClsDateTimeStamp objDTS = new ClsDateTimeStamp(DateTimeMode.StandardForm);
+            ClsDateTimeStamp objDTS = new ClsDateTimeStamp(DateTimeMode_enum.StandardForm);
             objDTS.Calculate(xDate);
             return objDTS.DateStamp;
         }

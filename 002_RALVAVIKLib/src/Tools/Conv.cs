@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 
 namespace RALVAVIK.Lib.Tools {
-    public class Conv {
+    public static class Conv {
         /// <param name="A">dividend</param>
         /// <param name="B">divisor</param>
         public static int Ceiling_1(int A, int B) {
@@ -16,7 +16,7 @@ namespace RALVAVIK.Lib.Tools {
             if (rtn1 != 0) rtn++;
             return rtn;
         }
-        public static Int32? Parse_int(string xValue) {
+        public static Int32? Parse_int(this string xValue) {
             Int32? rtn;
             try {
                 // Takes the first run of decimal digits anywhere in the text and ignores any sign:
@@ -29,7 +29,7 @@ namespace RALVAVIK.Lib.Tools {
             }
             return rtn;
         }
-        public static Int32 Parse_int(string xValue, int xDefault) {
+        public static Int32 Parse_int(this string xValue, int xDefault) {
             var rtn = Parse_int(xValue);
             if (rtn == null) return xDefault;
             else return (Int32)rtn;

@@ -1,3 +1,4 @@
+using Lib.Comm.Modbus.Bxn;
 using RALVAVIK.Lib.Comm.Modbus.Bxn;
 using RALVAVIK.Lib.Tools;
 using System;
@@ -57,7 +58,7 @@ namespace RALVAVIK.Lib.Comm.Modbus
         }
         public bool IsBxnMode { get { return _isBxnMode; } }
         public bool IsReply { get { return _isReply; } }
-        public MsgQueue SendMsgQueue { get; set; }
+        public BxnSendQueue SendMsgQueue { get; set; }
 
         public Slave_reply Last_reply { get { return _last_reply; } }
         Slave_reply _last_reply = new Slave_reply();
@@ -68,12 +69,13 @@ namespace RALVAVIK.Lib.Comm.Modbus
         /// always have the same length. The _last arrays are sized the same so that SaveLastState
         /// can copy them one to one.
         /// </summary>
-        public Bxn_devices(byte stationNo, int xNumOfRegister, int xNumOfCoil, MsgQueue xSendMsgQueue) : base(stationNo, xNumOfRegister, xNumOfRegister, xNumOfCoil)
+        public Bxn_devices(byte stationNo, int xNumOfRegister, int xNumOfCoil, BxnSendQueue xSendMsgQueue) : base(stationNo, xNumOfRegister, xNumOfRegister, xNumOfCoil)
         {
             HReg_last = new int[xNumOfRegister];
             IReg_last = new int[xNumOfRegister];
             Coil_last = new int[xNumOfCoil];
             DeviceRole = DeviceRole_enum.Std_monitor;
+            SendMsgQueue = xSendMsgQueue;
         }
 
         /// <summary>
@@ -196,27 +198,27 @@ namespace RALVAVIK.Lib.Comm.Modbus
                 // function 1 reply is the byte count plus 5: for example 2 data bytes give 7.
                 switch (fr.Frame[1])
                 {
-                    case Modbus_Functions.Fun_1:
+                    case Bxn.Modbus_Functions.Fun_1:
                         if (fr.Length == fr.Frame[2] + 5)
                             Cmd01_reply(fr, reply);
                         else
                             Cmd01_cmd(fr, reply);
                         break;
-                    case Modbus_Functions.Fun_3:
+                    case Bxn.Modbus_Functions.Fun_3:
                         if (fr.Length == 8)
                             Cmd03_cmd(fr, reply);
                         else
                             Cmd03_reply(fr, reply);
                         break;
 
-                    case Modbus_Functions.Fun_4:
+                    case Bxn.Modbus_Functions.Fun_4:
                         if (fr.Length == 8)
                             Cmd04_cmd(fr, reply);
                         else
                             Cmd04_reply(fr, reply);
                         break;
 
-                    case Modbus_Functions.Fun_5:
+                    case Bxn.Modbus_Functions.Fun_5:
                         // reply was created fresh a few lines above, so its LastFunction is still
                         // the default. This test reads the new object, not _last_reply.
                         if (reply.LastFunction == Modbus_Functions.Fun_5_cmd)
@@ -225,37 +227,37 @@ namespace RALVAVIK.Lib.Comm.Modbus
                             Cmd05_cmd(fr, reply);
                         break;
 
-                    case Modbus_Functions.Fun_6:
+                    case Bxn.Modbus_Functions.Fun_6:
                         if (reply.LastFunction == Modbus_Functions.Fun_6_cmd)
                             Cmd06_reply(fr, reply);
                         else
                             Cmd06_cmd(fr, reply);
                         break;
 
-                    case Modbus_Functions.Fun_16:
+                    case Bxn.Modbus_Functions.Fun_16:
                         if (fr.Length == 8)
                             Cmd16_reply(fr, reply);
                         else
                             Cmd16_cmd(fr, reply);
                         break;
-                    case Modbus_Functions.Fun_67:
+                    case Bxn.Modbus_Functions.Fun_67:
                         // Relayed commands that fail validation, or carry a sub-function other
                         // than 16 or 1, leave reply at its defaults.
                         if (Valid_bxnMsg(fr))
                         {
                             switch (fr.Frame[5])
                             {
-                                case Modbus_Functions.Fun16:
+                                case Bxn.Modbus_Functions.Fun16:
                                     Cmd67_10_cmd(fr, reply);
                                     break;
 
-                                case Modbus_Functions.Fun1:
+                                case Bxn.Modbus_Functions.Fun1:
                                     Cmd67_01_cmd(fr, reply);
                                     break;
                             }
                         }
                         break;
-                    case Modbus_Functions.Fun_68:
+                    case Bxn.Modbus_Functions.Fun_68:
                         Cmd68(fr, reply);
                         break;
 
@@ -283,7 +285,7 @@ namespace RALVAVIK.Lib.Comm.Modbus
                 if (IsReply)
                 {
                     reply.ReplyData.AddByte(ModbusNo);
-                    reply.ReplyData.AddByte(Modbus_Functions.Fun_1);
+                    reply.ReplyData.AddByte(Bxn.Modbus_Functions.Fun_1);
                     // The byte count rounds up to whole bytes: for example 10 coils need 2 bytes.
                     if (noOfRegister % 8 == 0)
                         reply.ReplyData.AddByte((byte)(noOfRegister / 8));
@@ -372,7 +374,7 @@ namespace RALVAVIK.Lib.Comm.Modbus
                 if (IsReply)
                 {
                     reply.ReplyData.AddByte(ModbusNo);
-                    reply.ReplyData.AddByte(Modbus_Functions.Fun_3);
+                    reply.ReplyData.AddByte(Bxn.Modbus_Functions.Fun_3);
                     // The byte count holds in one byte only while noOfRegister is 127 or fewer.
                     // The cast drops anything larger.
                     reply.ReplyData.AddByte((byte)(noOfRegister * 2));
@@ -430,7 +432,7 @@ namespace RALVAVIK.Lib.Comm.Modbus
                 if (IsReply)
                 {
                     reply.ReplyData.AddByte(ModbusNo);
-                    reply.ReplyData.AddByte(Modbus_Functions.Fun_4);
+                    reply.ReplyData.AddByte(Bxn.Modbus_Functions.Fun_4);
                     reply.ReplyData.AddByte((byte)(noOfRegister * 2));
                     int t;
                     for (int i = 0; i < noOfRegister; i++)
@@ -531,7 +533,7 @@ namespace RALVAVIK.Lib.Comm.Modbus
                 if (IsReply)
                 {
                     reply.ReplyData.Frame[0] = ModbusNo;
-                    reply.ReplyData.Frame[1] = Modbus_Functions.Fun_6;
+                    reply.ReplyData.Frame[1] = Bxn.Modbus_Functions.Fun_6;
                     reply.ReplyData.Frame[2] = fr.Frame[2];
                     reply.ReplyData.Frame[3] = fr.Frame[3];
                     reply.ReplyData.Frame[4] = fr.Frame[4];
@@ -576,7 +578,7 @@ namespace RALVAVIK.Lib.Comm.Modbus
                 if (IsReply)
                 {
                     reply.ReplyData.Frame[0] = ModbusNo;
-                    reply.ReplyData.Frame[1] = Modbus_Functions.Fun_16;
+                    reply.ReplyData.Frame[1] = Bxn.Modbus_Functions.Fun_16;
                     reply.ReplyData.Frame[2] = fr.Frame[2];
                     reply.ReplyData.Frame[3] = fr.Frame[3];
                     reply.ReplyData.Frame[4] = fr.Frame[4];
@@ -622,7 +624,7 @@ namespace RALVAVIK.Lib.Comm.Modbus
             if (IsReply == true)
             {
                 reply.ReplyData.Frame[0] = fr.Frame[2];
-                reply.ReplyData.Frame[1] = Modbus_Functions.Fun_68;
+                reply.ReplyData.Frame[1] = Bxn.Modbus_Functions.Fun_68;
                 reply.ReplyData.Frame[2] = ModbusNo;
                 reply.ReplyData.Frame[3] = 0;
                 reply.ReplyData.Frame[4] = fr.Frame[4];
@@ -652,7 +654,7 @@ namespace RALVAVIK.Lib.Comm.Modbus
                 if (IsReply == true && reply.SupplyData.Frame[0] != 0)  // broadcasting no acknowledge
                 {
                     reply.ReplyData.Frame[0] = fr.Frame[2];
-                    reply.ReplyData.Frame[1] = Modbus_Functions.Fun_68;
+                    reply.ReplyData.Frame[1] = Bxn.Modbus_Functions.Fun_68;
                     reply.ReplyData.Frame[2] = ModbusNo;
                     reply.ReplyData.Frame[3] = 0;
                     reply.ReplyData.Frame[4] = fr.Frame[4];

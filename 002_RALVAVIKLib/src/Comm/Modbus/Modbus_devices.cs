@@ -212,7 +212,7 @@ namespace RALVAVIK.Lib.Comm.Modbus
         #endregion
 
         #region read/write data
-        public enum ReadActionType { normalType, writeDataFirst }
+        public enum ReadActionType { normalType, writeDataFirst, none = normalType }
 
         public int ReadData_baseAddr(I_MAddr oA, ReadActionType xReadAction = ReadActionType.normalType)
         {

@@ -6,7 +6,6 @@ using System.Net.Sockets;
 using System.Net;
 using System.Threading;
 using System.Text;
-using RALVAVIK.Lib.Sys;
 
 namespace RALVAVIK.Lib.Comm.Channel.TCP
 {

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using RALVAVIK.Lib.Net;
-using RALVAVIK.Lib.Sys;
 using RALVAVIK.Lib.Comm;
 using Lib.Comm.Modbus.Bxn;
 

@@ -260,7 +260,7 @@ namespace RALVAVIK.Lib.Comm.Modbus.Bxn
     }
 
     // bypassn message cnt
-    public class Bxn_msgCnt_1
+    public class StationCounter
     {
         public int StationNo { get; set; }
         public int TotalMsg { get; set; }
@@ -274,7 +274,7 @@ namespace RALVAVIK.Lib.Comm.Modbus.Bxn
         /// </summary>
         public int[] SendMsg { get; set; }  // 0..sendOut-1: No. of receive of it; sendOutTimes_max: No. of send out more than that
 
-        public Bxn_msgCnt_1(int stationNo_max, int sendOutTimes_max)
+        public StationCounter(int stationNo_max, int sendOutTimes_max)
         {
             // Holds the highest station number passed in, not one station's address.
             StationNo = stationNo_max;

@@ -5,6 +5,7 @@ using System.Text;
 
 using RALVAVIK.Lib.Comm;
 using Lib.Comm.Modbus.Bxn;
+using RALVAVIK.Lib.Comm.Modbus.Bxn;
 #endregion
 
 namespace Lib.Comm.Modbus.Bxn

@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using System.Text;
 using Lib.Comm.Modbus.Bxn;
+using RALVAVIK.Lib.Comm.Modbus.Bxn;
 #endregion
 
 namespace Lib.Comm.Modbus.Bxn

@@ -177,14 +177,15 @@ namespace RALVAVIK.Lib.Comm.Channel.TCP
                 await Task.WhenAny(readTask, cs.Task);
                 if (!cs.Task.IsCanceled)
                 {
-                    // A read of 0 bytes appends nothing and SkimMessage then returns -1 unless a
-                    // full reply is already buffered.
+                    // A read of 0 bytes appends nothing and SkimMessage then finds no reply
+                    // unless a full reply is already buffered.
                     ret = readTask.Result;
                     tempFrame.Length = ret;
                     _rxBuffer.Append(tempFrame);
                     // Bytes left over after a skim stay in the ring buffer and are matched on the
                     // next receive.
                     ret = SkimMessage(_rxBuffer, txFrame,rxFrame);
+                    if (ret < 0) ret = -4;  // no reply: a receive failure, not -1 (close)
                 }
                 else
                 {

@@ -163,5 +163,15 @@ namespace RALVAVIK.Tests
             Assert.Equal(69, channel.SkimMessage(buf, tx, rx));
             Assert.Equal(reply.DataArray, rx.DataArray);
         }
+
+        [Fact]
+        public void AnExceptionReplyIsAReceiveFailure()
+        {
+            var device = StartDevice(new B10Controller(new string[0]));
+            var channel = new TCP_Channel("127.0.0.1", device.Port);
+            ClsDataFrame tx = Modbus_dataFrame.Make_fun03_cmd(1, 60, 10);   // past the device's registers
+            Assert.Equal(-4, channel.SendReceive_OneMessage(tx, new ClsDataFrame(256)));
+            device.Stop();
+        }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using Lib3.Comm;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -5,8 +5,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using RALVAVIK.Lib.Comm;
 using RALVAVIK.NSControlPoint;
-using RALVAVIK.NSChartData;
-using RALVAVIK.NSControlKnob;
 
 
 
@@ -149,7 +147,7 @@ namespace RALVAVIK
 
                         _config.XHostPort = Convert.ToInt32(_hostPort.Text);
                         _config.XEnable_wifi = chk_wifi.IsChecked;
-                        _config.XEnable_internet = chk_internet.IsChecked;
+                        _config.XEnableInternet = chk_internet.IsChecked;
 
                         // Wifi takes precedence: with both boxes checked, the local address and
                         // port are used, not the resolved host.
@@ -205,11 +203,11 @@ namespace RALVAVIK
             _usrPort.IsEnabled = _config.XEnable_wifi;
             _gateway.IsEnabled = _config.XEnable_wifi;
 
-            chk_internet.IsChecked = _config.XEnable_internet;
-            _hostName.IsEnabled = _config.XEnable_internet;
-            _hostPort.IsEnabled = _config.XEnable_internet;
-            _resolved_msg.IsVisible = _config.XEnable_internet;
-            cmdResolve.IsVisible = _config.XEnable_internet;
+            chk_internet.IsChecked = _config.XEnableInternet;
+            _hostName.IsEnabled = _config.XEnableInternet;
+            _hostPort.IsEnabled = _config.XEnableInternet;
+            _resolved_msg.IsVisible = _config.XEnableInternet;
+            cmdResolve.IsVisible = _config.XEnableInternet;
         }
 
 

@@ -8,12 +8,7 @@ using Newtonsoft.Json;
 using RALVAVIK.Lib.Tools;
 using RALVAVIK.Lib.Net;
 using RALVAVIK.Lib.FileSys;
-using Lib3.Net;
-using RALVAVIK.Lib3.Type;
-using RALVAVIK.Lib3.Msg;
-using RALVAVIK.Lib.CommonDef;
 using RALVAVIK.Lib.Comm;
-using RALVAVIK.Lib.B10Msg;
 
 namespace RALVAVIK
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using RALVAVIK.Lib.B10Msg;
 using RALVAVIK.Lib.Comm;
 using RALVAVIK.Lib.Net;
 using RALVAVIK.Lib.Tools;

@@ -1,11 +1,6 @@
 using System;
 using Xamarin.Forms;
-using AAA.MLog;
-using BBB;
-using RALVAVIK.Lib3.Service;
 using RALVAVIK.Lib3.ViewModel;
-using RALVAVIK.Lib3.Model;
-using MzLib11;
 
 namespace RALVAVIK
 {

@@ -1,6 +1,5 @@
 using System;
 using Xamarin.Forms;
-using Library1;
 
 namespace RALVAVIK
 {

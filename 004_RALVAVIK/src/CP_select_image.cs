@@ -4,12 +4,10 @@ using Xamarin.Forms.Xaml;
 using System.Collections.Generic;
 using RALVAVIK.Lib.FileSys;
 using RALVAVIK.Lib.Tools;
-using Lib3.Comm;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RALVAVIK.NSControlPoint;
 using Xamarin.Essentials;
-using Lib3.Net;
 
 namespace RALVAVIK
 {
@@ -28,16 +26,16 @@ namespace RALVAVIK
             foreach (KeyValuePair<string, Dictionary<int, string>> kvp in xMainz.XroomsPM.Image_dicts)
 
             {
-                StackLayout stackLayout = new StackLayout { Orientation = StackOrientation.Horizontal };
+                StackLayout rowLayout = new StackLayout { Orientation = StackOrientation.Horizontal };
 
                 // row image icon
-                stackLayout.Children.Add(new Image { Source = (ImageSource)kvp.Value[1], HorizontalOptions = LayoutOptions.Start });
+                rowLayout.Children.Add(new Image { Source = (ImageSource)kvp.Value[1], HorizontalOptions = LayoutOptions.Start });
 
                 // row label
-                stackLayout.Children.Add(new Label { Text = kvp.Key, HorizontalOptions = LayoutOptions.Center });
+                rowLayout.Children.Add(new Label { Text = kvp.Key, HorizontalOptions = LayoutOptions.Center });
 
                 // add this stack into a listview
-                listItem.Add(new ViewCell { View = stackLayout });
+                listItem.Add(new ViewCell { View = rowLayout });
 
 
                 imageNameArray[listCounter] = kvp.Key;

@@ -18,6 +18,20 @@ namespace RALVAVIK
 
     }
 
+    /// <summary>
+    /// Base of the side-menu command buttons: shows a page as a modal and closes the menu.
+    /// </summary>
+    public class CmdButton : Button
+    {
+        public CmdButton()
+        { }
+
+        public async System.Threading.Tasks.Task XDisplayPage(Page xPage, RootPage xRootPage)
+        {
+            await xRootPage.Navigation.PushModalAsync(xPage, true);
+            xRootPage.IsPresented = false;
+        }
+    }
 
         public class Cmd_showPage : CmdButton
     {
@@ -128,19 +142,19 @@ namespace RALVAVIK
                 StackLayout _s1 = new StackLayout { Orientation=StackOrientation.Horizontal};
                 _s1.Children.Add(
                     new Image {
-                        Source = k1.Value.Image_dict[0],
+                        Source = k1.Value[0],
                         HorizontalOptions = LayoutOptions.Start 
                     }
                 );
                 _s1.Children.Add(
                     new Image
                     {
-                        Source = k1.Value.Image_dict[1],
+                        Source = k1.Value[1],
                         HorizontalOptions = LayoutOptions.Start
                     }
                 );
                 _s1.Children.Add(new Label {
-                    Text = k1.Value.Desc,
+                    Text = k1.Key,
                     HorizontalOptions = LayoutOptions.Center});
                 var tagButton1 = new TagButton(k1.Key)
                 {

@@ -2,8 +2,6 @@ using System;
 using Xamarin.Forms;
 
 using RALVAVIK.Lib3.ViewModel;
-using RALVAVIK.Lib.Home;
-using Sysazo.Common.Timing;
 using RALVAVIK.Lib.Devices.UsrDevice;
 
 namespace RALVAVIK

@@ -5,11 +5,8 @@ using Xamarin.Forms;
 
 using RALVAVIK.Lib3.ViewModel;
 using RALVAVIK.Lib.Comm;
-using RALVAVIK.Lib.Home;
 using RALVAVIK.Lib.Tools;
 using RALVAVIK.Lib.Net;
-using RALVAVIK.Lib.Comm.Packets;
-using Sysazo.Common.Timing;
 using RALVAVIK.Lib.Devices.UsrDevice;
 using RALVAVIK.Lib3.Pages;
 using RALVAVIK.Lib3.Pages.UsrDevice;

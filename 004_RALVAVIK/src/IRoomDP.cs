@@ -1,13 +1,8 @@
 #region using
 using System.Xml.Serialization;
 using RALVAVIK;
-using RALVAVIK.Lib.Comm.clsManager;
 using RALVAVIK.Lib.Diag;
-using RALVAVIK.Lib.IO;
 using RALVAVIK.Lib.Net;
-using RALVAVIK.Lib.Room;
-using RALVAVIK.Lib3.Diag;
-using RALVAVIK.Lib3.Families;
 using Xamarin.Forms;
 #endregion
 namespace RALVAVIK

@@ -1,7 +1,6 @@
 #region using
 using System.Collections.Generic;
 using RALVAVIK.Lib.Diag;
-using RALVAVIK.Lib.IO;
 using RALVAVIK.NSControlPoint;
 using Xamarin.Forms;
 #endregion
@@ -22,6 +21,7 @@ namespace RALVAVIK
         /// Recomputes the control's value and returns it, possibly different from XValue.
         /// </summary>
         int XUpdateValue();
+        void XControlPoint_updated();
     }
     #endregion
 }

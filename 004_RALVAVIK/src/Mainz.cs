@@ -5,11 +5,9 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 
 using RALVAVIK.Lib.Comm;
-using RALVAVIK.Lib.Home;
 using RALVAVIK.Lib.Tools;
 using RALVAVIK.Lib.Net;
 using RALVAVIK.NSConfig;
-using Sysazo.Common.Timing;
 using RALVAVIK.NSControlPoint;
 using RALVAVIK.NSInfo;
 using RALVAVIK.Lib3.ViewModel;

@@ -102,12 +102,12 @@ namespace RALVAVIK
             // extras; row 0 holds the headers.
             for (int i = 0; i < 6; i++) g.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
 
-            g.Children.Add(item: new Label { Text = "R0", FontSize = 24 }, 0, 0);
-            g.Children.Add(item: new Label { Text = "R0", FontSize = 24 }, 1, 0);
-            g.Children.Add(item: new Label { Text = "R0", FontSize = 24 }, 2, 0);
-            g.Children.Add(item: new Label { Text = "Q1", FontSize = 24 }, 3, 0);
-            g.Children.Add(item: new Label { Text = "Q2", FontSize = 24 }, 4, 0);
-            g.Children.Add(item: new Label { Text = "R3/Q3", FontSize = 16 }, 5, 0);
+            g.Children.Add(new Label { Text = "R0", FontSize = 24 }, 0, 0);
+            g.Children.Add(new Label { Text = "R0", FontSize = 24 }, 1, 0);
+            g.Children.Add(new Label { Text = "R0", FontSize = 24 }, 2, 0);
+            g.Children.Add(new Label { Text = "Q1", FontSize = 24 }, 3, 0);
+            g.Children.Add(new Label { Text = "Q2", FontSize = 24 }, 4, 0);
+            g.Children.Add(new Label { Text = "R3/Q3", FontSize = 16 }, 5, 0);
 
             // Column i and row j+1 give the address; R0 spans columns 0 to 2, so column 2, row 3
             // is "R0." + (16 + 2) = "R0.18".
@@ -135,16 +135,16 @@ namespace RALVAVIK
                             addr = "Q2." + j.ToString();
                             break;
                     }
-                    g.Children.Add(GetOnePushButton(addr), column: i, row: j + 1);
+                    g.Children.Add(GetOnePushButton(addr), i, j + 1);
                 }
             }
 
             // The R3/Q3 column uses named bits instead of numbered ones and fills only rows 1 to
             // 4.
-            g.Children.Add(GetOnePushButton("R3.LEN"), column: 5, row: 1);
-            g.Children.Add(GetOnePushButton("R3.HEN"), column: 5, row: 2);
-            g.Children.Add(GetOnePushButton("Q3.LDN"), column: 5, row: 3);
-            g.Children.Add(GetOnePushButton("Q3.HDN"), column: 5, row: 4);
+            g.Children.Add(GetOnePushButton("R3.LEN"), 5, 1);
+            g.Children.Add(GetOnePushButton("R3.HEN"), 5, 2);
+            g.Children.Add(GetOnePushButton("Q3.LDN"), 5, 3);
+            g.Children.Add(GetOnePushButton("Q3.HDN"), 5, 4);
             l.Children.Add(g);
 
             Content = l;

@@ -1,6 +1,6 @@
 using RALVAVIK.Lib.Comm.Modbus;
 using RALVAVIK.Lib.Devices;
-using RALVAVIK.Lib.Devices.B10.B10VM;
+using static RALVAVIK.Lib.Devices.B10.B10VM;
 using RALVAVIK.NSControlPoint;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@
 using System;
 using RALVAVIK;
 using RALVAVIK.Lib.Diag;
-using RALVAVIK.Lib.Room;
 using RALVAVIK.NSControlPoint;
 using Xamarin.Forms;
 #endregion

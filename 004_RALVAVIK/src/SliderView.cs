@@ -4,8 +4,7 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 
 using RALVAVIK.Lib.Comm.Modbus;
-using RALVAVIK.Lib.Devices.B10.B10Memory;
-using RALVAVIK.Lib.Devices.B10.B10VM;
+using static RALVAVIK.Lib.Devices.B10.B10VM;
 using RALVAVIK.Lib.Devices;
 using RALVAVIK.NSControlPoint;
 

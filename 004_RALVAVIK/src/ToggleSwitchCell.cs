@@ -1,6 +1,7 @@
 using RALVAVIK.Lib.Comm.Modbus;
 using RALVAVIK.Lib.Devices;
-using RALVAVIK.Lib.Devices.B10.B10VM;
+using static RALVAVIK.Lib.Devices.B10.B10VM;
+using RALVAVIK.Lib.Devices.B10;
 using RALVAVIK.NSControlPoint;
 using System;
 using System.Collections.Generic;

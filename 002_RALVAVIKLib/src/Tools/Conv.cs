@@ -59,7 +59,7 @@ namespace RALVAVIK.Lib.Tools {
             }
             return true;
         }
-        public static string NonBlank(string input) {
+        public static string NonBlank(this string input) {
             // Labels null and empty text differently for logs.
             if (input == null) return "null";
             if (input.Length == 0) return "blank";

@@ -13,6 +13,8 @@ namespace RALVAVIK.NSConfig
 		public string XUsrIP { get; set; }
 		public int XUsrPort { get; set; }
         public bool XEnableInternet { get; set; }
+        public bool XEnable_wifi { get; set; }
+        public string XResolvedIP { get; set; }
         public string XHostName { get; set; }
         public int XHostPort { get; set; }
 

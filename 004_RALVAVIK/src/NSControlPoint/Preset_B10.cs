@@ -1,6 +1,5 @@
 using RALVAVIK.Lib.Tools;
 using Xamarin.Essentials;
-using RALVAVIK.Lib.ModBus;
 using Xamarin.Forms;
 using Newtonsoft.Json;
 

@@ -36,7 +36,11 @@ namespace RALVAVIK.NSControlPoint
         /// <summary>
         /// standard page without title (diaplayed in grid view)
         /// </summary>
-        GridViewPage = 2
+        GridViewPage = 2,
+        /// <summary>
+        /// grid view page of swipe push buttons, laid out as GridViewPage
+        /// </summary>
+        GridViewPage_sp = 3
     }
     #endregion
 }

@@ -2,7 +2,6 @@
 #region using
 using RALVAVIK;
 using RALVAVIK.Lib.Comm;
-using RALVAVIK.Lib.Comm.clsManager;
 using RALVAVIK.Lib.Diag;
 using RALVAVIK.Lib.Net;
 using Xamarin.Forms;

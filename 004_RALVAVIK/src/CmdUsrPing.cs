@@ -123,7 +123,7 @@ namespace RALVAVIK
                             // targets the new address even when the cross check below fails.
                             xRootPage.XMainz.B10_net.XRemoteAddr = _newUsrIP.ToString();
                             xRootPage.XMainz.B10_net.XRemotePort = _newUsrPort;
-                            xRootPage.XMainz.XConfigStorage.XConfig.XMAC = _targetMAC.ToString();
+                            xRootPage.XMainz.XConfigStorage.XConfig.XMAC = _targetMAC.HexString;
                             xRootPage.XMainz.XConfigStorage.XConfig.XUsrIP = _newUsrIP.ToString();
                             xRootPage.XMainz.XConfigStorage.XConfig.XUsrPort = _newUsrPort;
                             xRootPage.XMainz.XConfigStorage.XConfig.XGateway = _newUsrGateway;
@@ -150,9 +150,8 @@ namespace RALVAVIK
                             else
                             {
                                 await xCurrentPage.DisplayAlert("info", "change IP successfully\nnew IP addr: " + _newUsrIP.ToString() + "\nnew IP port: " + _newUsrPort, null, "OK");
-                                // Only on success the settings are written a second time, with the
-                                // MAC stored as its hex string; the gateway is not written again
-                                // here.
+                                // Only on success the settings are written a second time; the
+                                // gateway is not written again here.
                                 xRootPage.XMainz.B10_net.XRemoteAddr = _newUsrIP.ToString();
                                 xRootPage.XMainz.B10_net.XRemotePort = _newUsrPort;
                                 xRootPage.XMainz.XConfigStorage.XConfig.XMAC = _targetMAC.HexString;

@@ -19,6 +19,7 @@ namespace RALVAVIK.NSConfig
         public string XGateway { get; set; }
         public string XLastGoodIP { get; set; }
         public int XLastGoodPort { get; set; }
+        public string XUsrDiscoveryAddr { get; set; }
         public NSControlPoint.ClsControlBook XBook { get; set; }
         /// <summary>
         /// Reads XBook.Diag, so XBook must not be null. The constructor sets it, but a deserialized
@@ -62,6 +63,7 @@ namespace RALVAVIK.NSConfig
             XLastGoodIP = XUsrIP;
             XLastGoodPort = XUsrPort;
             XEnableInternet = false;
+            XUsrDiscoveryAddr = "255.255.255.255";
             XBook = new NSControlPoint.ClsControlBook();
 		}
     }

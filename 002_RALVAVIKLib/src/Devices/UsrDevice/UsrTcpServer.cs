@@ -31,11 +31,17 @@ namespace RALVAVIK.Lib.Devices.UsrDevice
             {
                 _udp = new ClsUdpClient();
             }
+            _udp.Client.EnableBroadcast = true;     // set by itself only for 255.255.255.255
         }
 
         #endregion
 
         #region Properties
+
+        /// <summary>
+        /// Where probes and setting commands are sent, on port 1500; the app sets it from its settings.
+        /// </summary>
+        public static string XDiscoveryAddr { get; set; } = "255.255.255.255";
 
         public List<UsrSetting> XFoundDevices { get { return _foundDevices; } }
         public string XFoundDevices_Diag
@@ -108,7 +114,7 @@ namespace RALVAVIK.Lib.Devices.UsrDevice
             data.Frame = System.Text.Encoding.UTF8.GetBytes(pingMsg);
             data.Length = data.Frame.Length;
 
-            var rxData = await _udp.OneMsg_Async(data, "255.255.255.255", 1500, xReceiveTimeOut, xRetries);
+            var rxData = await _udp.OneMsg_Async(data, XDiscoveryAddr, 1500, xReceiveTimeOut, xRetries);
             Queue<UdpPacket> ret = new Queue<UdpPacket>();
             UdpPacket d;
             while (rxData.Count > 0)
@@ -175,7 +181,7 @@ namespace RALVAVIK.Lib.Devices.UsrDevice
             SettingCmd2.Frame = _setting.SettingCmd;
             SettingCmd2.Length = _setting.SettingCmd.Length;
             // Replies are awaited but ignored; the result is always 0.
-            var temp = await _udp.OneMsg_Async(SettingCmd2, "255.255.255.255", 1500, 1000, 1);
+            var temp = await _udp.OneMsg_Async(SettingCmd2, XDiscoveryAddr, 1500, 1000, 1);
 
 
             return 0;

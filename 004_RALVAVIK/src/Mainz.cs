@@ -51,6 +51,7 @@ namespace RALVAVIK
             if (_configStorage.Files.Length == 1)
                 _configStorage.XReadConfig();
             else _configStorage.XConfig.XBook = Preset_B10.Config_valviVelProject();
+            UsrTcpServer.XDiscoveryAddr = _configStorage.XConfig.XUsrDiscoveryAddr;
             _info = new RALVAVIK_Info();
             // The connection starts at the last address that worked, not the local address.
             _net = new Single_B10_Network( _configStorage.XConfig.XLastGoodIP, _configStorage.XConfig.XLastGoodPort);

@@ -135,7 +135,7 @@ namespace RALVAVIK.Lib.Database
         public static string DateLiteral(int mYear, int mMonth, int mDay)
         {
             //MySQL
-            string Str = string.Format("#{0:4d}{1:2d}{2:2d}", mYear, mMonth, mDay);
+            string Str = string.Format("{0:D4}{1:D2}{2:D2}", mYear, mMonth, mDay);
             return Str;
         }
 
@@ -150,7 +150,7 @@ namespace RALVAVIK.Lib.Database
         public static string TimeLiteral(DateTime AA)
         {
             //MySQL
-            string Str = string.Format("#{0:4d}{1:2d}{2:2d}", AA.Hour, AA.Minute, AA.Second);
+            string Str = string.Format("{0:D2}{1:D2}{2:D2}", AA.Hour, AA.Minute, AA.Second);
             return Str;
         }
 
@@ -613,10 +613,9 @@ namespace RALVAVIK.Lib.Database
         }
 
         /// <summary>
-        /// conn is passed by value. The opened connection is assigned only to the local parameter,
-        /// so the caller's variable is not changed by this method.
+        /// Hands the opened connection back in conn; the caller closes it.
         /// </summary>
-        public static ClsReply GetConnection(string sConnection, OdbcConnection conn)
+        public static ClsReply GetConnection(string sConnection, out OdbcConnection conn)
         {
             ClsReply ORet = new ClsReply();
             conn = new OdbcConnection(sConnection);
@@ -744,9 +743,9 @@ namespace RALVAVIK.Lib.Database
                 {
                     if (xHeader != null)
                     {
-                        // When xHeader is supplied, its ToString output is written as the header
-                        // line in place of the column names, and headerTail is not used.
-                        sw.WriteLine(xHeader);
+                        // When xHeader is supplied, its CS_string is written as the header line in
+                        // place of the column names, and headerTail is not used.
+                        sw.WriteLine(xHeader.CS_string);
                     }
                     else
                     {

@@ -46,12 +46,10 @@ namespace RALVAVIK.Lib.FileSys
 
         }
         /// <summary>
-        /// Builds a separate, discarded instance with the default names; this object's own
-        /// properties stay unset.
+        /// Uses the default names.
         /// </summary>
-        public ClsFileSys()
+        public ClsFileSys() : this("DefaultFolder", "Config")
         {
-            ClsFileSys new_sFun = new ClsFileSys("DefaultFolder", "Config");
         }
 
         public static string RootDirectory()

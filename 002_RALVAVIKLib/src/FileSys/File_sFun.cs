@@ -23,6 +23,7 @@ namespace RALVAVIK.Lib.FileSys
                 // old backup is deleted first.
                 if (System.IO.File.Exists(newFileName)) System.IO.File.Delete(newFileName);
                 System.IO.File.Copy(src_fullPath, newFileName);
+                st.Status = 0;
             }
             catch (Exception ex)
             {

@@ -81,7 +81,7 @@ namespace RALVAVIK.Lib.Tools {
         public static float Parse_float2(string xValue) {
             float frac;
 
-            // The sign comes only from a leading '-'. The whole part is the first digit run, and
+            // The sign comes only from a leading '-'. The whole part is the digits before '.', and
             // the fraction is the digits after '.' divided by 10^n: "-3.25" gives -(3 + 25/100).
             bool negative = xValue.Substring(0, 1) == "-";
             int xx1 = xValue.IndexOf(".");
@@ -97,7 +97,7 @@ namespace RALVAVIK.Lib.Tools {
                 }
                 frac = Parse_int(ss, 0) / mul1;
             }
-            int ii1 = Parse_int(xValue, 0);
+            int ii1 = Parse_int(xx1 == -1 ? xValue : xValue.Substring(0, xx1), 0);
             if (negative)
                 return -(ii1 + frac);
             else

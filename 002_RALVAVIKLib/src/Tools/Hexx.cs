@@ -8,7 +8,7 @@ namespace RALVAVIK.Lib.Tools {
         /// </summary>
         public static string FromNum(int Num1) {
             if (Num1 < 10) return Num1.ToString();
-            else if (Num1 < 37) return ((char)(Num1 - 10 + 65)).ToString();
+            else if (Num1 < 36) return ((char)(Num1 - 10 + 65)).ToString();
             else throw new Exception("out of range in Hexx");
         }
         /// <summary>

@@ -680,10 +680,10 @@ namespace RALVAVIK.Lib.Devices.B10
         {
           for (int i = 0; i <= (dv.Count - 1); i++)
           {
-            int modbusDeviceNo = Convert.ToInt32(dv.Table.Rows[i]["modbusNo"]);
+            int modbusDeviceNo = Convert.ToInt32(dv[i]["modbusNo"]);
 
             // deviceType must be an exact DeviceType name, or Enum.Parse throws.
-            var deviceType = (DeviceType)Enum.Parse(typeof(DeviceType), dv.Table.Rows[i]["deviceType"].ToString());
+            var deviceType = (DeviceType)Enum.Parse(typeof(DeviceType), dv[i]["deviceType"].ToString());
 
             AddDevice(modbusDeviceNo, deviceType);
 

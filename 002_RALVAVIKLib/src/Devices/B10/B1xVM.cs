@@ -1301,17 +1301,16 @@ namespace RALVAVIK.Lib.Devices.B10
 				// Column names are matched case-insensitively by DataTable, so "logicTYpe" here
 				// and "logicType" or "deviceTYpe" elsewhere resolve to the same columns.
 				this.Columns.Add("logicTYpe");
-				// The view is sorted by modbusNo, but rows are read through dv.Table.Rows, which
-				// is the unsorted table, so devices are added in table order, not bus order.
+				// Devices are added in bus order: the view is sorted by modbusNo.
 				var dv = new DataView(xdt_modules) {Sort = "modbusNo"};
 				if (dv.Count > 0)
 				{
 					for (int i = 0; i <= dv.Count - 1; i++)
 					{
-						int id = Convert.ToInt32(dv.Table.Rows[i]["modbusNo"]);
+						int id = Convert.ToInt32(dv[i]["modbusNo"]);
 						// deviceType must hold an enum name or number of DeviceType; anything else
 						// throws out of the constructor.
-						var e = (DeviceType)Enum.Parse(typeof(DeviceType), dv.Table.Rows[i]["deviceType"].ToString());
+						var e = (DeviceType)Enum.Parse(typeof(DeviceType), dv[i]["deviceType"].ToString());
 						this.AddDevice(id, e);
 					}
 				}

@@ -3,6 +3,7 @@ using Lib.Comm.Modbus.Bxn;
 using RALVAVIK.Lib.Comm;
 using RALVAVIK.Lib.Comm.Modbus;
 using RALVAVIK.Lib.Comm.Modbus.Bxn;
+using Modbus_Functions = RALVAVIK.Lib.Comm.Modbus.Modbus_Functions;
 using RALVAVIK.Lib.Devices;
 using Xunit;
 
@@ -58,7 +59,7 @@ namespace RALVAVIK.Tests
             b32.Registers.HReg[266] = 2; b32.Registers.HReg[267] = 15; b32.Registers.HReg[268] = 3; b32.Registers.HReg[269] = 2024;
             Assert.Equal("2024-03-15-13:04:05 Tuesday", b32.RtcString);
             Assert.Equal("0210010700070E", b32.Write_rtc().HexString.Substring(0, 14));
-            Assert.Equal(new[] { 16, 32, 32, 16 }, b32.Write_config().Select(x => x.Frame[5]));
+            Assert.Equal(new byte[] { 16, 32, 32, 16 }, b32.Write_config().Select(x => x.Frame[5]));
             Assert.Null(new DL_TA1(1).Write_config());
 
             var code = new ClsDataFrame_integer("FFF000010002", 16);

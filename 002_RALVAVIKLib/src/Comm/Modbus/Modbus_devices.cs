@@ -894,9 +894,7 @@ namespace RALVAVIK.Lib.Comm.Modbus
 
         private void Cmd04_cmd(ClsDataFrame fr, Slave_reply reply)
         {
-            // For 0x04 and 0x10, ReplyData points to the incoming frame, so reply bytes are
-            // appended to the request frame or written over it, and SupplyData stays empty.
-            reply.ReplyData = fr;
+            reply.SupplyData = fr;
             reply.LastFunction = Modbus_Functions.Fun_4_cmd;
 
             if (!Valid_stdMsg(fr))
@@ -938,7 +936,7 @@ namespace RALVAVIK.Lib.Comm.Modbus
 
         private void Cmd04_reply(ClsDataFrame fr, Slave_reply reply)
         {
-            reply.ReplyData = fr;
+            reply.SupplyData = fr;
             reply.LastFunction = Modbus_Functions.Fun_4_reply;
 
             if (!Valid_stdMsg(fr))
@@ -1028,7 +1026,7 @@ namespace RALVAVIK.Lib.Comm.Modbus
         // Multiple register writes
         private void Cmd16_cmd(ClsDataFrame fr, Slave_reply reply)
         {
-            reply.ReplyData = fr;
+            reply.SupplyData = fr;
             reply.LastFunction = Modbus_Functions.Fun_16_cmd;
 
             if (!Valid_stdMsg(fr))

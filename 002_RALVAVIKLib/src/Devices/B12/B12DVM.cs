@@ -116,8 +116,8 @@ namespace RALVAVIK.Lib.Devices.B12
                 AdvEntity_vCode = new List<Cls_vCode>();
                 Device_vCode = new List<Cls_vCode>();
                 StorageAllocator = new Cls_storageAllocator();
-                StorageAllocator.WSize = wSize;
-                StorageAllocator.MSize = mSize;
+                StorageAllocator.WSize = WSize = wSize;
+                StorageAllocator.MSize = MSize = mSize;
 
             }
             catch (Exception ex)

@@ -59,9 +59,8 @@ namespace RALVAVIK.Lib.Tools
 
         public string ResultFile_fullPath
         {
-            // Path.GetExtension includes its dot, and another "." is added here, which gives a
-            // double dot in the name.
-            get { return Path.Combine(_folder, string.Format("{0}--{1}{2}.{3}", _base_filename, Suffix, Version + 1, _extension)); }
+            // Path.GetExtension includes its dot.
+            get { return Path.Combine(_folder, string.Format("{0}--{1}{2}{3}", _base_filename, Suffix, Version + 1, _extension)); }
         }
 
         public string Diag

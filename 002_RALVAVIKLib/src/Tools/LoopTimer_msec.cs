@@ -34,7 +34,7 @@ namespace RALVAVIK.Lib.Tools
         public void Tick()
         {
             if (Enabled)
-                if (_cnt++ > _target_cnt)
+                if (++_cnt >= _target_cnt)
                 {
                     _cnt = 0;
                     TickElaspedAction();

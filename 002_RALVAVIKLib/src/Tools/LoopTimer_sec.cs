@@ -35,7 +35,7 @@ namespace RALVAVIK.Lib.Tools
         public void Tick()
         {
             if (Enabled)
-                if (_cnt++ > _target_cnt)
+                if (++_cnt >= _target_cnt)
                 {
                     _cnt = 0;
                     TickElaspedAction();

@@ -4,7 +4,7 @@
 # Idempotent; source it to get RALVAVIK_ODBC (the tests' connection string).
 set -euo pipefail
 pkgs="mariadb-server unixodbc odbc-mariadb"
-if ! dpkg -s $pkgs >/dev/null 2>&1; then
+if [ "$(dpkg-query -W -f='${Status}\n' $pkgs 2>/dev/null | grep -c 'install ok installed')" != 3 ]; then
   apt-get update -qq
   DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $pkgs >/dev/null
 fi

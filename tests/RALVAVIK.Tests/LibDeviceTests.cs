@@ -61,6 +61,10 @@ namespace RALVAVIK.Tests
             Assert.Equal("0210010700070E", b32.Write_rtc().HexString.Substring(0, 14));
             Assert.Equal(new byte[] { 16, 32, 32, 16 }, b32.Write_config().Select(x => x.Frame[5]));
             Assert.Null(new DL_TA1(1).Write_config());
+            var b31a = new DL_B31A(1);
+            Assert.Equal("0110010500020400000000", b31a.Write_config()[0].HexString.Substring(0, 22));
+            Assert.Equal("010301050002", b31a.Read_config().Last().HexString.Substring(0, 12));
+            Assert.Equal("01040013000F", b31a.Polling_cmd().Last().HexString.Substring(0, 12));
 
             var code = new ClsDataFrame_integer("FFF000010002", 16);
             var cfg = new DL_B10A(1).Write_config_file(code);
@@ -147,6 +151,11 @@ namespace RALVAVIK.Tests
             Assert.Equal(new[] { 0xAA, 0xBB }, new[] { slave.HReg[4], slave.HReg[5] });
             Assert.True(ClsCRC.Ck_crc(r.ReplyData));
             Assert.False(slave.Valid_stdMsg(write.DataFrame));
+
+            var v5 = new BxnMsgV5();
+            Assert.Equal(20, v5.Subfun03_cmd(new Lib.Devices.B12.SID { Value = 7 }, new Lib.Devices.B12.SID { Value = 3 }, 16, 4));
+            Assert.Equal("00000743000003000300100004", v5.HexString.Substring(0, 26));
+            Assert.True(BxnMsgV5.IsBxnMsg(v5) && ClsCRC.Ck_crc(v5));
         }
 
         [Fact]

@@ -9,6 +9,7 @@ if [ "$(dpkg-query -W -f='${Status}\n' $pkgs 2>/dev/null | grep -c 'install ok i
   DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $pkgs >/dev/null
 fi
 if ! mysqladmin ping >/dev/null 2>&1; then
+  rm -f /run/mysqld/mysqld.pid /run/mysqld/mysqld.sock   # left by a server that was killed
   service mariadb start >/dev/null
   for _ in $(seq 30); do mysqladmin ping >/dev/null 2>&1 && break; sleep 1; done
 fi

@@ -54,7 +54,7 @@ A dialog is answered with the number or text of a button; a prompt with the text
                 bool dialog = _host.Loop.Invoke(() => _dialogs.Count > 0);
                 if (cmd == "quit") break;
                 if (cmd == "help") { Console.WriteLine(Help); continue; }
-                if (cmd == "wait" && !dialog)
+                if (cmd == "wait")
                 {
                     Thread.Sleep(TimeSpan.FromSeconds(words.Length > 1 && double.TryParse(words[1], out double s) ? s : 1));
                 }

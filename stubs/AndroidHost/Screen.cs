@@ -70,7 +70,8 @@ namespace AndroidHost
                     break;
                 }
             }
-            _out.AppendLine("== " + (title ?? p.Title) + " ==   " + (modals.Count > 0 ? "modal: " : "") + string.Join(" > ", path));
+            title = title ?? p.Title;
+            _out.AppendLine((string.IsNullOrEmpty(title) ? "" : "== " + title + " ==   ") + (modals.Count > 0 ? "modal: " : "") + string.Join(" > ", path));
             if (_tools.Count > 0)
                 _out.AppendLine("toolbar: " + string.Join("  ", _tools.Select((t, i) => "t" + (i + 1) + " " + t.Text)));
             if (p is ContentPage cp) Walk(cp.Content, "");

@@ -17,7 +17,7 @@ namespace AndroidHost
 @"show            print the screen again
 tap N           tap button, cell, switch or check box N
 type N TEXT     type TEXT into entry N (and press Enter)
-set N VALUE     slider or stepper value, picker choice (number or text), switch on/off
+set N VALUE     slider or stepper value, picker choice (its text or number), switch on/off
 swipe N [K]     list the swipe actions of item N, or run action K
 long N [K]      list the long-press actions of item N, or run action K
 tool N          toolbar item tN

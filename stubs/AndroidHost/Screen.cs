@@ -132,7 +132,7 @@ namespace AndroidHost
                     break;
                 case Picker pk:
                     Num(pk, indent, "picker " + Q(pk.Title) + ": " + (pk.SelectedIndex < 0 ? "-" : Q(pk.Items[pk.SelectedIndex]))
-                        + "   choices: " + string.Join(", ", pk.Items.Select((s, i) => (i + 1) + " " + s)) + Off(pk));
+                        + "   choices: " + string.Join(", ", pk.Items) + Off(pk));
                     break;
                 case WebView wv:
                     Line(indent, "web view " + (wv.Source as UrlWebViewSource)?.Url);
@@ -265,7 +265,7 @@ namespace AndroidHost
         static string Choose(IList<MenuItem> actions, string choice, Action<MenuItem> run)
         {
             var picked = choice == null ? null : Pick(actions.Select(a => a.Text).ToList(), choice);
-            if (picked == null) return "actions: " + string.Join("  ", actions.Select((a, i) => (i + 1) + " " + a.Text)) + "   (add the number)";
+            if (picked == null) return "actions: " + string.Join("  ", actions.Select((a, i) => (i + 1) + " " + a.Text)) + "   (add its number or name)";
             run(actions.First(a => a.Text == picked));
             return null;
         }

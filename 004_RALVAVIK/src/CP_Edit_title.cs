@@ -48,8 +48,9 @@ namespace RALVAVIK
             {
                 // push
                 RootPage _rootPage = xMainz.XrootPage;
-                await _rootPage.Navigation.PushModalAsync(new CP_select_image(_rootPage.XMainz, xView));
+                await _rootPage.Navigation.PushModalAsync(new CP_Select_image(_rootPage.XMainz, xView));
             };
+            stackLayout.Children.Add(cmdButton_changeImage);
 
 
             // OK button

@@ -71,7 +71,7 @@ namespace RALVAVIK
 
         private int _dispValue = 0;
 
-        public Dictionary<int, string> Image_dict { get; } = new Dictionary<int, string>();
+        public Dictionary<int, string> Image_dict { get; private set; } = new Dictionary<int, string>();
         public Dictionary<int, Color> BackgroundColor_dict { get; } = new Dictionary<int, Color>();
         public Dictionary<int, Color> TextColor_dict { get; } = new Dictionary<int, Color>();
 
@@ -99,9 +99,14 @@ namespace RALVAVIK
 
 
             //get image, background color and text color
-            Image_dict = XRoomPM.XRoomsPM.Get_image_dict(xControlPoint.XImage_scheme);
-            BackgroundColor_dict = XRoomPM.XRoomsPM.Get_backgroundColor_dict(xControlPoint.XBackgroundColor_scheme);
-            TextColor_dict = XRoomPM.XRoomsPM.Get_textColor_dict(xControlPoint.XTextColor_scheme);
+            // A button without schemes (RoomDP_valviVelPage_Old) keeps the dictionaries its page
+            // fills.
+            if (xControlPoint.XImage_scheme != null)
+            {
+                Image_dict = XRoomPM.XRoomsPM.Get_image_dict(xControlPoint.XImage_scheme);
+                BackgroundColor_dict = XRoomPM.XRoomsPM.Get_backgroundColor_dict(xControlPoint.XBackgroundColor_scheme);
+                TextColor_dict = XRoomPM.XRoomsPM.Get_textColor_dict(xControlPoint.XTextColor_scheme);
+            }
 
             //end up with SendMsg
             Clicked += (sender, e) =>
@@ -123,6 +128,13 @@ namespace RALVAVIK
             else _swAddr_fun5 = swAdd_fun5.Value;
 
             //load default value and update appearance 
+            if (XRoomPM != null && XControlPoint.XImage_scheme != null)
+            {
+                // After the constructor, a changed image scheme (CP_Select_image) is looked up
+                // again and redrawn.
+                Image_dict = XRoomPM.XRoomsPM.Get_image_dict(XControlPoint.XImage_scheme);
+                _dispValue = 10;
+            }
             UpdateAppearance(0);
         }
 

@@ -59,6 +59,8 @@ namespace RALVAVIK
             light0Button.TextColor_dict.Add(0, Color.Black);
             light0Button.TextColor_dict.Add(1, Color.Yellow);
             light0Button.XControlPoint_updated();
+            // PushButton does not add itself to the room as PushButton_0 does; added, it is polled.
+            XroomPM.Add(light0Button);
 
 
             PushButton_0 light1Button = new PushButton_0(new NSControlPoint.ClsControlPoint()

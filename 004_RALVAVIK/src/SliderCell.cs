@@ -54,6 +54,7 @@ namespace RALVAVIK
                 Orientation = StackOrientation.Vertical
             };
 
+            s.Children.Add(_label);
             s.Children.Add(_slider);
 
             View = s;
@@ -78,7 +79,8 @@ namespace RALVAVIK
 
         public void XControlPoint_updated()
         {
-            _label = new Label { Text = XControlPoint.XTitle }; ;
+            if (_label == null) _label = new Label();
+            _label.Text = XControlPoint.XTitle;
             _ctrlAddr = new B10_Maddr(XControlPoint.XSWAddr);
             // The enable and down-bit addresses fall back to ones derived from the switch address
             // when the stored addresses fail to parse; the fallback is also written back to the

@@ -8,7 +8,9 @@ namespace B10Device
     /// Stands for the B10 controller: Modbus RTU slave 1 with holding registers Qn = 2n, 2n+1 and
     /// Rn = 16+2n, 17+2n (bits 16-31 in the second). fun03 reads them, fun10 writes them, fun05 on
     /// coil 0x3000+i with value 1 presses input R0.i: that bit toggles, and so does every output
-    /// wired to it ("R0.0=Q1.0"), which here plays the controller's own program.
+    /// wired to it ("R0.0=Q1.0"), which here plays the controller's own program. A dimmer wired
+    /// "Q3=R3" reports back in R3, after each request, what Q3 holds: its levels (LB, HB) as
+    /// status and its enable bits (LEN, HEN) as done bits (LDN, HDN).
     /// </summary>
     public class B10Controller
     {
@@ -16,12 +18,21 @@ namespace B10Device
 
         public Modbus_device Registers { get; } = new Modbus_device(1, C_Registers, 0, 0);
         private readonly Dictionary<int, List<B10VM.B10_Maddr>> _wiring = new();
+        private readonly Dictionary<int, int> _dimmers = new();  // first register of Qn, of Rn
 
         public B10Controller(IEnumerable<string> xWiring)
         {
             foreach (string w in xWiring)
             {
                 string[] io = w.Split('=');
+                if (io[0].StartsWith("Q") && !io[0].Contains('.'))
+                {
+                    var q = new B10VM.B10_Maddr(io[0]);
+                    var r = new B10VM.B10_Maddr(io[1]);
+                    if (!q.Valid || !r.Valid || r.XAddrType != "R" || r.IsBitAddr) throw new ArgumentException($"{w}: a dimmer is Qn=Rn");
+                    _dimmers[q.StartingRegister] = r.StartingRegister;
+                    continue;
+                }
                 int coil = B10VM.Fun5Addr(io[0]) ?? throw new ArgumentException($"{w}: inputs are R0.0 to R0.31");
                 var output = new B10VM.B10_Maddr(io[1]);
                 if (!output.Valid || !output.IsBitAddr) throw new ArgumentException($"{w}: an output is a bit, like Q1.0");
@@ -66,6 +77,11 @@ namespace B10Device
                         break;
                     default:
                         return ExceptionReply(fun, 1);
+                }
+                foreach (var (q, r) in _dimmers)
+                {
+                    Registers.HReg[r] = Registers.HReg[q];
+                    Registers.HReg[r + 1] = Registers.HReg[q + 1];
                 }
             }
             reply.Add_crc();

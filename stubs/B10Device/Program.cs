@@ -1,8 +1,9 @@
 // Stand-in for the controller's serial-to-Ethernet module with a B10 controller (Modbus RTU slave 1)
 // behind it, for runs and tests on this machine. The TCP side is in TcpModule, the B10 in B10Controller,
 // the UDP setup side on port 1500 (search and change of address) in UdpModule, started by --mac.
-// Usage: B10Device [address] [port] [R0.i=Qn.b ...] [--mac 0A0B0C0D0E01 [--gateway 127.0.0.1]
+// Usage: B10Device [address] [port] [R0.i=Qn.b ...] [Qn=Rn ...] [--mac 0A0B0C0D0E01 [--gateway 127.0.0.1]
 //                  [--mask 255.0.0.0] [--serial 115200,8N2]]
+//   Qn=Rn: a dimmer on Qn reporting in Rn (see B10Controller).
 //   defaults: 127.0.0.1 4002, nothing wired, no UDP side; the address must be one of this machine's.
 using System.Net;
 using B10Device;

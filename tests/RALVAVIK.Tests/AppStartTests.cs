@@ -14,16 +14,20 @@ namespace RALVAVIK.Tests
 {
     /// <summary>
     /// The app started as the stand-in Android host starts it, with the shipped stubs/config in its data folder
-    /// (pointed at a stand-in controller on a free loopback port) and "Q1.0" on at the controller.
+    /// (pointed at a stand-in controller on a free loopback port, wired as stubs/start.sh wires it) and "Q1.0" on
+    /// at the controller. Started once per test process: test classes share it as the collection "app".
     /// </summary>
     public sealed class StartedApp
     {
         public HostPlatform Host { get; } = HostPlatform.Start();
         public RootPage Root { get; }
+        public B10Controller Device { get; }
 
         public StartedApp()
         {
-            var b10 = new B10Controller(new string[0]);
+            var wiring = Enumerable.Range(0, 16).Select(i => $"R0.{i}=Q{i / 8 + 1}.{i % 8}")
+                .Concat(new[] { "R0.16=Q3.HEN", "R0.17=Q3.LEN", "R0.18=Q3.HEN", "Q3=R3" });
+            var b10 = Device = new B10Controller(wiring);
             b10.Registers.ToggleBit(new B10VM.B10_Maddr("Q1.0"));
             var device = new TcpModule(b10, IPAddress.Loopback, 0);
             device.Start();
@@ -39,7 +43,11 @@ namespace RALVAVIK.Tests
         }
     }
 
-    public class AppStartTests : IClassFixture<StartedApp>
+    [CollectionDefinition("app")]
+    public class StartedAppCollection : ICollectionFixture<StartedApp> { }
+
+    [Collection("app")]
+    public class AppStartTests
     {
         readonly StartedApp _app;
         public AppStartTests(StartedApp app) { _app = app; }

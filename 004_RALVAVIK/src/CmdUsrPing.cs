@@ -107,7 +107,7 @@ namespace RALVAVIK
                         int _newUsrPort = result.Port;
                         string _newUsrGateway = result.Gateway;
                         sb.AppendLine("Setting address on device ...");
-                        sb.AppendLine("MAC: " + _targetMAC);
+                        sb.AppendLine("MAC: " + _targetMAC.HexString);
                         sb.AppendLine("device IP: " + _newUsrIP);
                         sb.AppendLine("device port: " + _newUsrPort);
                         sb.AppendLine("gateway: " + _newUsrGateway);

@@ -62,6 +62,9 @@ namespace AndroidHost
             return Loop.Invoke(() =>
             {
                 App = create();
+                // as the renderer does: a modal page appears when pushed and disappears when popped
+                App.ModalPushed += (s, e) => e.Modal.SendAppearing();
+                App.ModalPopped += (s, e) => e.Modal.SendDisappearing();
                 App.SendStart();
                 EnablePages();
                 return App;

@@ -10,12 +10,12 @@ namespace B10Device
     /// answer to a probe: MAC 0-5, version 6, dest IP 7-10, dest port 11-12, module IP 13-16, module
     /// port 17-18, gateway 19-22, work mode 23, baud 24-26, serial byte 27, ID 28-30, mask 31-34
     /// (addresses and numbers lowest byte first). It listens on its own address and, shared with
-    /// other modules, on the broadcast address of the interface holding it (127.255.255.255 for
-    /// 127/8), so several modules answer one broadcast probe. The 40-byte probe "0123...789" gets
-    /// the settings; a 40-byte setting command (MAC 0-5, "110415" 6-11, then the answer's bytes
-    /// 7-34) with its own MAC is applied, and the module then listens and serves the B10 (TcpModule)
-    /// at the new address and port. An address that is not this machine's is refused. Prints what
-    /// it receives and answers.
+    /// other modules, on the broadcast address of the interface holding it at start (127.255.255.255
+    /// for 127/8, kept when it moves), so several modules answer one broadcast probe. The 40-byte
+    /// probe "0123...789" gets the settings; a 40-byte setting command (MAC 0-5, "110415" 6-11,
+    /// then the answer's bytes 7-34) with its own MAC is applied, and the module then listens and
+    /// serves the B10 (TcpModule) at the new address and port. An address that is not this
+    /// machine's is refused. Prints what it receives and answers.
     /// </summary>
     public class UdpModule
     {
@@ -91,10 +91,10 @@ namespace B10Device
             Tcp.Start();
             Put(BitConverter.GetBytes(Tcp.Port), 17, 2);             // the one the system chose for 0
             _own = Open(ip);
-            _broadcast = Open(broadcast);
             _ = ReceiveAsync(_own);
-            _ = ReceiveAsync(_broadcast);
-            Console.WriteLine($"module {Mac} on udp {ip}:{C_Port} and {broadcast}:{C_Port}, tcp {ip}:{Port}");
+            // a module that moves stays on its wire: it keeps the broadcast it was started on
+            if (_broadcast == null) _ = ReceiveAsync(_broadcast = Open(broadcast));
+            Console.WriteLine($"module {Mac} on udp {ip}:{C_Port} and {_broadcast.Client.LocalEndPoint}, tcp {ip}:{Port}");
         }
 
         public void Stop()
@@ -136,7 +136,8 @@ namespace B10Device
                     Console.WriteLine($"module {Mac} refused the setting: {ip} is not an address of this machine");
                     return;
                 }
-                Stop();
+                _own.Close();
+                Tcp.Stop();
                 Array.Copy(xData, 12, _settings, 7, 28);
                 Console.WriteLine($"module {Mac} set to {Convert.ToHexString(_settings)}");
                 Start();

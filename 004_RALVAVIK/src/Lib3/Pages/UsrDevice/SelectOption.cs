@@ -116,8 +116,10 @@ namespace RALVAVIK.Lib3.Pages.UsrDevice
                 ok.Clicked += async (object ss, EventArgs ee) =>
                 {
                     // Confirm exits only when the device IP is in the host interface's subnet
-                    // under its mask. Otherwise the alert is shown and the dialog stays open.
+                    // under its mask. Otherwise the alert is shown and the dialog stays open, as it
+                    // does when the interface choice is cancelled.
                     var commInterface = await Fun.SelectComInterface(this);
+                    if (commInterface == null) return;
                     var ip = selectedDevice.XUsrIP;
                     if(!ip.IsSameSubnet( new IPAddressX( commInterface.HostIP), new IPAddressX(commInterface.Mask)))
                     {

@@ -39,7 +39,12 @@ namespace RALVAVIK.Tests
         }
     }
 
-    public class AppStartTests : IClassFixture<StartedApp>
+    // the app starts once per test process: its tests, and those that set the process-wide discovery address, share it
+    [CollectionDefinition("app")]
+    public class AppCollection : ICollectionFixture<StartedApp> { }
+
+    [Collection("app")]
+    public class AppStartTests
     {
         readonly StartedApp _app;
         public AppStartTests(StartedApp app) { _app = app; }

@@ -15,6 +15,7 @@ namespace RALVAVIK.Tests
     /// addresses; the probe goes to the loopback broadcast address. Fun.IsExist_UsrEP binds to the
     /// first 10/8 or 192.168/16 interface, which stubs/netsetup.sh gives the machine.
     /// </summary>
+    [Collection("app")]
     public class UsrDeviceTests
     {
         static readonly byte[] Mac1 = { 0x0A, 0x0B, 0x0C, 0x0D, 0x0E, 0x71 };

@@ -13,6 +13,7 @@ namespace B10Device
     {
         private readonly B10Controller _b10;
         private readonly TcpListener _listener;
+        private readonly List<TcpClient> _clients = new List<TcpClient>();
 
         public TcpModule(B10Controller xB10, IPAddress xAddress, int xPort)
         {
@@ -31,7 +32,14 @@ namespace B10Device
             _ = AcceptAsync();
         }
 
-        public void Stop() => _listener.Stop();
+        /// <summary>
+        /// Stops listening and ends the connections it serves, as a module switched off.
+        /// </summary>
+        public void Stop()
+        {
+            _listener.Stop();
+            lock (_clients) foreach (TcpClient c in _clients) c.Client.Shutdown(SocketShutdown.Both);
+        }
 
         private async Task AcceptAsync()
         {
@@ -48,6 +56,7 @@ namespace B10Device
         {
             string who = xClient.Client.RemoteEndPoint.ToString();
             Console.WriteLine($"{who} connected");
+            lock (_clients) _clients.Add(xClient);
             using (xClient)
             {
                 NetworkStream stream = xClient.GetStream();
@@ -64,6 +73,7 @@ namespace B10Device
                     }
                 }
                 catch (IOException) { }
+                lock (_clients) _clients.Remove(xClient);
             }
             Console.WriteLine($"{who} closed");
         }

@@ -15,7 +15,7 @@ namespace RALVAVIK.Tests
     /// <summary>
     /// The app started as the stand-in Android host starts it, with the shipped stubs/config in its data folder
     /// (pointed at a stand-in controller on a free loopback port, wired as stubs/start.sh wires it) and "Q1.0" on
-    /// at the controller. Started once per test process: test classes share it as the collection "app".
+    /// at the controller.
     /// </summary>
     public sealed class StartedApp
     {
@@ -43,8 +43,9 @@ namespace RALVAVIK.Tests
         }
     }
 
+    // the app starts once per test process: its tests, and those that set the process-wide discovery address, share it
     [CollectionDefinition("app")]
-    public class StartedAppCollection : ICollectionFixture<StartedApp> { }
+    public class AppCollection : ICollectionFixture<StartedApp> { }
 
     [Collection("app")]
     public class AppStartTests

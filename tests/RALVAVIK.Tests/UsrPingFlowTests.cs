@@ -76,6 +76,8 @@ namespace RALVAVIK.Tests
             return p;
         }
         void NoModal() => Assert.True(_app.Host.WaitUntil(() => _app.Root.Navigation.ModalStack.Count == 0, TimeSpan.FromSeconds(15)));
+        // the flow sets the link and the config on the main loop once its dialog is gone
+        void Adopted(int port) => Assert.True(_app.Host.WaitUntil(() => Mainz.XConfigStorage.XConfig.XUsrPort == port, TimeSpan.FromSeconds(10)));
 
         // a B10 with "Wall light" (Q1.1) on, which the app's device has off
         static B10Controller WallLightB10()
@@ -180,6 +182,7 @@ namespace RALVAVIK.Tests
                 SearchAndPick("0A0B0C0D0E82", Interface + "/" + port + "/" + Interface);
                 Tap(Button(Modal(typeof(SelectOption)), "Confirm selection"));
                 NoModal();
+                Adopted(port);
                 Assert.Equal((Interface.ToString(), port, "0A0B0C0D0E82", Interface.ToString(), port, Interface.ToString()),
                              Run(() => (Mainz.B10_net.XRemoteAddr, Mainz.B10_net.XRemotePort, Mainz.XConfigStorage.XConfig.XMAC,
                                         Mainz.XConfigStorage.XConfig.XUsrIP, Mainz.XConfigStorage.XConfig.XUsrPort, Mainz.XConfigStorage.XConfig.XGateway)));
@@ -206,6 +209,7 @@ namespace RALVAVIK.Tests
                 Run(() => { cells[0].Text = Interface.GetAddressBytes()[3].ToString(); cells[1].Text = device.Port.ToString(); });
                 Tap(Button(enter, "OK"));
                 NoModal();
+                Adopted(device.Port);
                 Assert.Equal((Interface.ToString(), device.Port, Interface.ToString(), device.Port),
                              Run(() => (Mainz.B10_net.XRemoteAddr, Mainz.B10_net.XRemotePort, Mainz.XConfigStorage.XConfig.XUsrIP, Mainz.XConfigStorage.XConfig.XUsrPort)));
                 Assert.True(WallLightOn(), "no polling at the address entered");

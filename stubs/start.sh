@@ -16,4 +16,5 @@ wiring="$(for i in $(seq 0 15); do printf 'R0.%d=Q%d.%d ' "$i" $((i / 8 + 1)) $(
 dotnet stubs/B10Device/bin/Debug/net10.0/B10Device.dll 127.0.0.1 4002 $wiring > run/device.log 2>&1 &
 device=$!
 trap 'kill $device' EXIT
-XDG_DATA_HOME="$PWD/run" dotnet stubs/AndroidHost/bin/Debug/net10.0/AndroidHost.dll "$@"
+# the About page's version check stays on this machine: nothing listens on port 9
+http_proxy=http://127.0.0.1:9 XDG_DATA_HOME="$PWD/run" dotnet stubs/AndroidHost/bin/Debug/net10.0/AndroidHost.dll "$@"

@@ -34,7 +34,7 @@ namespace RALVAVIK.Tests
             return device;
         }
 
-        static int FreePort()
+        internal static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();

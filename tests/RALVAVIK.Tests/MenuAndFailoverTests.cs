@@ -101,15 +101,6 @@ namespace RALVAVIK.Tests
 
         static IEnumerable<string> Texts(Layout<View> layout) => layout.Children.OfType<Label>().Select(l => l.Text ?? "");
 
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         static TcpModule StartDevice(IPAddress addr)
         {
             var device = new TcpModule(new B10Controller(new string[0]), addr, 0);
@@ -214,7 +205,7 @@ namespace RALVAVIK.Tests
 
             // the update site's address is fixed in the code: a proxy on this machine where nothing listens takes its requests
             IWebProxy proxy = HttpClient.DefaultProxy;
-            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + FreePort());
+            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ControllerLinkTests.FreePort());
             try
             {
                 On(() => { Click(((CP_AboutPage)Modal).ThisLayout.Children.OfType<Button>().Single(b => b.Text == "Check latest version")); return 0; });
@@ -243,7 +234,7 @@ namespace RALVAVIK.Tests
         // points the config and the link at a local address where nothing listens and the host name at localhost
         int SetLocalAndHost(bool internet, int hostPort)
         {
-            int localPort = FreePort();
+            int localPort = ControllerLinkTests.FreePort();
             On(() =>
             {
                 var c = _mainz.XConfigStorage.XConfig;
@@ -282,7 +273,7 @@ namespace RALVAVIK.Tests
         [Fact]
         public void WithoutInternetUseTheLinkStaysAtTheFailingLocalAddress()
         {
-            int localPort = SetLocalAndHost(false, FreePort());
+            int localPort = SetLocalAndHost(false, ControllerLinkTests.FreePort());
             Assert.True(WaitFor(() => _mainz.B10_net.XErrorCount.XDisconnected && _mainz.B10_net.XErrorCount.XNewRemoteFailed));
             Thread.Sleep(1500);
             Assert.Equal("127.0.0.2:" + localPort, Remote());

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Linq;
 using RALVAVIK.Lib.Comm.Modbus;
 using RALVAVIK.Lib.Devices.B10;
 using Xunit;
@@ -77,6 +78,25 @@ namespace RALVAVIK.Tests
             File.Delete(file);
             Assert.True(B10VM.PhyAddr.IsDimmer_output_LevelAddr("q3.lb"));
             Assert.False(B10VM.PhyAddr.IsBitAddress("TS0.PRE"));
+        }
+
+        [Fact]
+        public void G20xxTakesThirtyTwoVirtualNumbersInBothModels()
+        {
+            var t = new DataTable();
+            t.Columns.Add("modbusNo", typeof(int));
+            t.Columns.Add("deviceType");
+            t.Rows.Add(1, "DL_G20xx");
+            t.Rows.Add(3, "DL_B10_RM2D");
+            foreach (DataTable map in new DataTable[] { new B10VM.AddrMap(t), new B1xVM.AddrMap(t) })
+            {
+                var names = map.AsEnumerable().Select(r => (string)r["virAddr"]).ToList();
+                Assert.Equal(names.Count, names.Distinct().Count());
+                Assert.Equal("Q1.8", map.Select("virAddr = 'Q8'").Single()["phyAddr"]);
+                Assert.Equal("R1.8", map.Select("virAddr = 'R8'").Single()["phyAddr"]);
+                Assert.Equal("Q3.LEN", map.Select("virAddr = 'Q32'").Single()["phyAddr"]);
+            }
+            Assert.Equal(0x0108, new B10VM.VirAddr(new B10VM.AddrMap(t), "Q8").Operand);
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Text;
+using RALVAVIK.Lib.Comm;
 using RALVAVIK.Lib.Diag;
 using RALVAVIK.Lib.FileSys;
 using RALVAVIK.Lib.Html;
@@ -78,6 +79,8 @@ namespace RALVAVIK.Tests
             Assert.Equal("2/ FF 01", Diag_sFun.Diag_byteArray(new byte[] { 255, 1 }, 0, 2, "X2"));
             Assert.Equal("1/ 7", Diag_sFun.Diag_intArray(new[] { 6, 7 }, 1, 1));
             Assert.Equal("2 /0x01 0xAB", Diagframe.DiagFrame(new byte[] { 1, 171, 0 }, 2));
+            var words = new ClsDataFrame_integer("00010A0B", 16).Frame;
+            Assert.Equal("2 / 0x0x0001 0x0x0A0B", ClsDataFrame_integer.DiagFrame(ref words, 2));
 
             var sb = new StringBuilder();
             Assert.True(IP_entry.validDigit("0", sb));

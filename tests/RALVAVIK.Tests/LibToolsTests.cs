@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using RALVAVIK.Lib.Comm;
+using RALVAVIK.Lib.Database;
 using RALVAVIK.Lib.Tools;
 using Xunit;
 
@@ -90,6 +91,14 @@ namespace RALVAVIK.Tests
             Assert.True(Conv.Object_bool("1", false));
             Assert.Equal("", Conv.Object_str(null));
             Assert.Equal(1800, Conv.Object_dateTime("bad").Year);
+        }
+
+        [Fact]
+        public void DatabaseValuesGivenNullTakeTheirDefault()
+        {
+            Assert.Equal(("0", "NULL", "0", "'NULL'"),
+                (MySQL.ValueList(null, "i"), MySQL.ValueList_null(null, "d"), MySQL.ValueList(null, "b"), MySQL.ValueList(null, "t")));
+            Assert.Equal((4, 1800), (Conv.Object_int(null, 4), Conv.Object_dateTime(null).Year));
         }
 
         [Fact]

@@ -40,7 +40,7 @@ namespace RALVAVIK.Lib.Comm
             {
                 // Each value gets the "0x" prefix twice. This string is for diagnostics only and
                 // is not parsed back.
-                StrB.Append(" 0x" + string.Format("0x{0:4X}", frame[i]));
+                StrB.Append(" 0x" + string.Format("0x{0:X4}", frame[i]));
             }
             return StrB.ToString();
         }

@@ -134,7 +134,7 @@ namespace RALVAVIK.Lib.Tools {
         public static bool Object_decimal_DBNull(object a, out decimal xValue, decimal xDefault = 0) {
             xValue = xDefault;
             // Empty text is treated like DBNull.
-            bool rtn = ((a == null) | System.Convert.IsDBNull(a) | string.IsNullOrEmpty(a.ToString()));
+            bool rtn = ((a == null) || System.Convert.IsDBNull(a) || string.IsNullOrEmpty(a.ToString()));
             if (!rtn) {
                 try {
                     xValue = System.Convert.ToDecimal(a);
@@ -145,7 +145,7 @@ namespace RALVAVIK.Lib.Tools {
         }
         public static bool Object_int_DBNull(object a, out int xValue, int xDefault = 0) {
             xValue = xDefault;
-            bool rtn = ((a == null) | System.Convert.IsDBNull(a) | string.IsNullOrEmpty(a.ToString()));
+            bool rtn = ((a == null) || System.Convert.IsDBNull(a) || string.IsNullOrEmpty(a.ToString()));
             if (!rtn) {
                 try {
                     xValue = System.Convert.ToInt32(a);
@@ -156,7 +156,7 @@ namespace RALVAVIK.Lib.Tools {
         }
         public static bool Object_bool_mySQL_DBNull(object a, out bool xValue, bool xDefault = false) {
             xValue = xDefault;
-            bool rtn = ((a == null) | System.Convert.IsDBNull(a) | string.IsNullOrEmpty(a.ToString()));
+            bool rtn = ((a == null) || System.Convert.IsDBNull(a) || string.IsNullOrEmpty(a.ToString()));
             if (!rtn) {
                 try {
                     // The value is read as a number and any nonzero value means true. Text such as
@@ -170,7 +170,7 @@ namespace RALVAVIK.Lib.Tools {
         public static bool Object_dateTime_DBNull(object a, out DateTime xValue) {
             // 1800-01-01 marks a missing or unreadable date.
             xValue = new DateTime(1800, 1, 1);
-            bool rtn = ((a == null) | System.Convert.IsDBNull(a) | string.IsNullOrEmpty(a.ToString()));
+            bool rtn = ((a == null) || System.Convert.IsDBNull(a) || string.IsNullOrEmpty(a.ToString()));
             if (!rtn) {
                 try {
                     xValue = System.Convert.ToDateTime(a);

@@ -887,11 +887,11 @@ namespace RALVAVIK.Lib.Devices.B10
             // plus 0x2000.
             for (int i = 0; i <= 31; i++)
               Rows.Add(new object[] { dev, modbusDeviceNo, "Q" + (_nextOutput + i), "Q" + modbusDeviceNo + "." + i, (modbusDeviceNo * 0x100) + i, LogicType.positiveLogic });
-            _nextOutput += 8;
+            _nextOutput += 32;
 
             for (int i = 0; i <= 31; i++)
               Rows.Add(new object[] { dev, modbusDeviceNo, "R" + (_nextInput + i), "R" + modbusDeviceNo + "." + i, 0x2000 + (modbusDeviceNo * 0x100) + i, LogicType.positiveLogic });
-            _nextInput += 16;
+            _nextInput += 32;
             break;
 
 

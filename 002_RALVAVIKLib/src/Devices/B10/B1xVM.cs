@@ -1168,10 +1168,7 @@ namespace RALVAVIK.Lib.Devices.B10
 							modbusDeviceNo * 256 + x,
 							LogicType.positiveLogic);
 						}
-						// 32 output rows are added but the counter moves by 8, and inputs move by
-						// 16 after 32 rows, so later devices reuse virtual names already in the
-						// map.
-						this._nextOutput += 8;
+						this._nextOutput += 32;
 
                         // inputs
                         for (int x = 0; x <= 31; x++)
@@ -1183,7 +1180,7 @@ namespace RALVAVIK.Lib.Devices.B10
 							8192+modbusDeviceNo * 256 + x,
 							LogicType.positiveLogic);
 						}
-						this._nextInput += 16;
+						this._nextInput += 32;
 						break;
 					}
 				}

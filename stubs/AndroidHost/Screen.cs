@@ -104,10 +104,10 @@ namespace AndroidHost
                     if (!string.IsNullOrEmpty(text)) Line(indent, text.Replace("\n", "\n" + indent));
                     break;
                 case Button b:
-                    Num(b, indent, "button " + Q(b.Text) + Img(b.ImageSource) + Off(b));
+                    Num(b, indent, "button " + Q(b.Text) + Img(b.ImageSource) + Hue("bg", b.BackgroundColor) + Hue("text", b.TextColor) + Off(b));
                     break;
                 case ImageButton ib:
-                    Num(ib, indent, "image button" + Img(ib.Source) + Off(ib));
+                    Num(ib, indent, "image button" + Img(ib.Source) + Hue("bg", ib.BackgroundColor) + Off(ib));
                     break;
                 case Image im:
                     Line(indent, "image" + Img(im.Source));
@@ -188,6 +188,14 @@ namespace AndroidHost
         static string Q(string s) => s == null ? "-" : "\"" + s + "\"";
         static string OnOff(bool on) => on ? "on" : "off";
         static string Off(VisualElement v) => v.IsEnabled ? "" : " (disabled)";
+
+        // a colour set on a view as #RRGGBB (#AARRGGBB where not opaque); nothing for the default
+        static string Hue(string what, Color c)
+        {
+            if (c.IsDefault) return "";
+            string X(double part) => ((int)Math.Round(part * 255)).ToString("X2");
+            return " " + what + " #" + (c.A < 1 ? X(c.A) : "") + X(c.R) + X(c.G) + X(c.B);
+        }
 
         static string Img(ImageSource source)
         {

@@ -11,14 +11,14 @@ namespace RALVAVIK.Tests
     public class LibAddressModelTests
     {
         // modules listed out of bus order: the map must still follow modbusNo
-        static DataTable Modules()
+        static DataTable Modules() => Modules((3, "DL_B10_RM2D"), (2, "DL_B10_ROC8"), (0, "DL_B10A"));
+
+        static DataTable Modules(params (int no, string type)[] modules)
         {
             var t = new DataTable();
             t.Columns.Add("modbusNo", typeof(int));
             t.Columns.Add("deviceType");
-            t.Rows.Add(3, "DL_B10_RM2D");
-            t.Rows.Add(2, "DL_B10_ROC8");
-            t.Rows.Add(0, "DL_B10A");
+            foreach (var m in modules) t.Rows.Add(m.no, m.type);
             return t;
         }
 
@@ -83,11 +83,7 @@ namespace RALVAVIK.Tests
         [Fact]
         public void G20xxTakesThirtyTwoVirtualNumbersInBothModels()
         {
-            var t = new DataTable();
-            t.Columns.Add("modbusNo", typeof(int));
-            t.Columns.Add("deviceType");
-            t.Rows.Add(1, "DL_G20xx");
-            t.Rows.Add(3, "DL_B10_RM2D");
+            var t = Modules((1, "DL_G20xx"), (3, "DL_B10_RM2D"));
             foreach (DataTable map in new DataTable[] { new B10VM.AddrMap(t), new B1xVM.AddrMap(t) })
             {
                 var names = map.AsEnumerable().Select(r => (string)r["virAddr"]).ToList();

@@ -28,6 +28,7 @@ namespace RALVAVIK.Lib.Comm.Channel.Udp
             Not_started, Started, Completed, Cancelled
         };
         private ReceiveLoopStatus loopStatus = ReceiveLoopStatus.Not_started;
+        private Task<int> receiveLoopTask;
 
         public ClsUdpClient()
         {
@@ -83,7 +84,11 @@ namespace RALVAVIK.Lib.Comm.Channel.Udp
             var cts = new CancellationTokenSource();
             cts.CancelAfter(TimeSpan.FromMilliseconds(timeOutInMillisecond));
             cts.Token.Register(() => timeOutTask.TrySetCanceled());
-            var receiveLoop = ReceiveLoopAsync(toStopLoop);
+            // One loop per socket, kept across calls: loops left from earlier calls would receive
+            // into the UdpClient's one buffer at once and overwrite each other's datagrams.
+            if (receiveLoopTask == null || receiveLoopTask.IsCompleted) receiveLoopTask = ReceiveLoopAsync(toStopLoop);
+            loopStatus = ReceiveLoopStatus.Started;
+            var receiveLoop = receiveLoopTask;
             await Task.WhenAny(receiveLoop, timeOutTask.Task);
             int fiResult;
             if (!timeOutTask.Task.IsCanceled)

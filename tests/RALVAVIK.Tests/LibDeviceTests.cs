@@ -19,7 +19,8 @@ namespace RALVAVIK.Tests
             Assert.Equal(TJ_products.C_types.B10_device, rm2d.CategoryType);
             Assert.Equal("B10_System", rm2d.CategoryDesc);
             // (1, 7) is two products told apart by the build number
-            Assert.Equal(TJ_products.S_types.DL_B31L, new TJ_productInfo(1, 7, 0, 51).SpecificTYpe);
+            var b31l = new TJ_productInfo(1, 7, 0, 51);
+            Assert.Equal((TJ_products.S_types.DL_B31L, TJ_products.C_types.B3x_FCU, "DORLABEX-B31L"), (b31l.SpecificTYpe, b31l.CategoryType, b31l.ProductDesc));
             Assert.Equal(TJ_products.S_types.DL_TA, new TJ_productInfo(1, 7, 0, 52).SpecificTYpe);
             Assert.Equal(TJ_products.S_types.unknown, new TJ_productInfo(9, 9, 0, 0).SpecificTYpe);
             Assert.Equal(14, new TJ_products().Get_productID(TJ_products.S_types.DL_B12_RM2D, out int cat));
@@ -120,6 +121,9 @@ namespace RALVAVIK.Tests
             var slave = new Modbus_device_slave(7, 64);
             var w6 = new Modbus_dataFrame(); w6.Modbus_fun06_cmd(7, 3, 0x55);
             var r6 = Send(slave, w6.DataFrame);
+            // the echo that follows a write is its reply, not a new command to answer
+            var echo6 = Send(slave, r6.ReplyData);
+            Assert.Equal((Modbus_Functions.Fun_6_reply, 0), (echo6.LastFunction, echo6.ReplyData.Length));
             var w16 = new Modbus_dataFrame(); w16.Modbus_fun10_cmd(7, 10, new ClsDataFrame_integer("00010002", 16));
             var r16 = Send(slave, w16.DataFrame);
             Assert.Equal(new[] { 0x55, 1, 2 }, new[] { slave.HReg[3], slave.HReg[10], slave.HReg[11] });
@@ -166,6 +170,7 @@ namespace RALVAVIK.Tests
             var coil = new Modbus_dataFrame(); coil.Modbus_fun05_cmd(7, 3, 0xFF00);
             Assert.Equal(coil.DataFrame.HexString, dev.ProcessCmd(coil.DataFrame).ReplyData.HexString);
             Assert.Equal(1, dev.Coil[3]);
+            Assert.Same(queue, dev.SendMsgQueue);
 
             var msg = new BxnMsg(); msg.Subfun10_cmd(7, 3, 7, 1, 0x77);
             Assert.Equal(0, queue.AppendMsg(msg.DataFrame));
@@ -179,6 +184,29 @@ namespace RALVAVIK.Tests
             Assert.Equal(4, sends);                              // each message goes out twice, then fails
             Assert.Equal(2, queue.MsgCnts.MsgCnt_1_array[7].FailMsg);
             Assert.Equal(0x77, dev.HReg[1]);
+        }
+
+        [Fact]
+        public void BxnDeviceTakesTheFrameAfterACommandAsItsReply()
+        {
+            // the echo that follows a write is its reply, not a new command to answer
+            var dev = new Bxn_devices(7, 64, 16, null) { DeviceRole = DeviceRole_enum.Bxn_dest_simulation };
+            var coil = new Modbus_dataFrame(); coil.Modbus_fun05_cmd(7, 3, 0xFF00);
+            var echo5 = dev.ProcessCmd(dev.ProcessCmd(coil.DataFrame).ReplyData);
+            Assert.Equal((Modbus_Functions.Fun_5_reply, 0), (echo5.LastFunction, echo5.ReplyData.Length));
+            var w6 = new Modbus_dataFrame(); w6.Modbus_fun06_cmd(7, 2, 0x55);
+            var echo6 = dev.ProcessCmd(dev.ProcessCmd(w6.DataFrame).ReplyData);
+            Assert.Equal((Modbus_Functions.Fun_6_reply, 0), (echo6.LastFunction, echo6.ReplyData.Length));
+            Assert.Equal((1, 0x55), (dev.Coil[3], dev.HReg[2]));
+
+            // a monitor takes from a coil read reply only the coils the read asked for
+            var monitor = new Bxn_devices(7, 64, 16, null);
+            monitor.Coil[3] = 1;
+            var read = new ClsDataFrame(new byte[] { 7, 1, 0, 0, 0, 3, 0, 0 }, 6); read.Add_crc();
+            var answer = new ClsDataFrame(new byte[] { 7, 1, 1, 5, 0, 0 }, 4); answer.Add_crc();
+            monitor.ProcessCmd(read);
+            monitor.ProcessCmd(answer);
+            Assert.Equal(new[] { 1, 0, 1, 1 }, monitor.Coil.Take(4));
         }
     }
 }

@@ -245,12 +245,11 @@ namespace RALVAVIK.Lib.Devices
 
                 if (buildNo == 51)
                 {
-                    // Build 51 gets the B31L types but category Thermostat and the description
-                    // string for B31K, not the B3x_FCU values the table row gives.
+                    // Build 51 gets the B31L values the first table row gives.
                     SpecificTYpe = S_types.DL_B31L;
                     BaseType = S_types.DL_B33C;
-                    CategoryType = C_types.Thermostat;
-                    ProductDesc = "DORLABEX-B31K";
+                    CategoryType = C_types.B3x_FCU;
+                    ProductDesc = "DORLABEX-B31L";
                     CategoryDesc = "Thermostat";
                 }
                 else

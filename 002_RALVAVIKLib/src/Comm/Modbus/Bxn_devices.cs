@@ -219,16 +219,16 @@ namespace RALVAVIK.Lib.Comm.Modbus
                         break;
 
                     case Bxn.Modbus_Functions.Fun_5:
-                        // reply was created fresh a few lines above, so its LastFunction is still
-                        // the default. This test reads the new object, not _last_reply.
-                        if (reply.LastFunction == Modbus_Functions.Fun_5_cmd)
+                        // The reply echoes the command, so a frame right after a write command is
+                        // its reply.
+                        if (_last_reply.LastFunction == Modbus_Functions.Fun_5_cmd)
                             Cmd05_reply(fr, reply);
                         else
                             Cmd05_cmd(fr, reply);
                         break;
 
                     case Bxn.Modbus_Functions.Fun_6:
-                        if (reply.LastFunction == Modbus_Functions.Fun_6_cmd)
+                        if (_last_reply.LastFunction == Modbus_Functions.Fun_6_cmd)
                             Cmd06_reply(fr, reply);
                         else
                             Cmd06_cmd(fr, reply);
@@ -332,20 +332,21 @@ namespace RALVAVIK.Lib.Comm.Modbus
             {
                 reply.Result = Slave_result_enum.Valid;
                 // A coil reply is applied only directly after a coil read command, whose start
-                // address is taken from that command. All 8 bits of each byte are written, so
-                // padding bits past the requested count also overwrite coils.
+                // address and count are taken from that command. The padding bits past the
+                // requested count are skipped.
                 if (_last_reply.LastFunction == Modbus_Functions.Fun_1_cmd)
                 { // can always update coil data
                     try
                     {
                         int startingPoint = _last_reply.SupplyData.Frame[2] * 256 + _last_reply.SupplyData.Frame[3];
+                        int noOfCoil = _last_reply.SupplyData.Frame[4] * 256 + _last_reply.SupplyData.Frame[5];
                         int frameLen;
                         int ii;
                         frameLen = fr.Frame[2];
                         for (ii = 0; ii < frameLen; ii++)
                         {
                             int temp = fr.Frame[ii + 3];
-                            for (int i = 0; i < 8; i++)
+                            for (int i = 0; i < 8 && ii * 8 + i < noOfCoil; i++)
                             {
                                 if ((temp & 1) == 0)
                                     Coil[startingPoint + ii * 8 + i] = 0;

@@ -759,9 +759,9 @@ namespace RALVAVIK.Lib.Comm.Modbus
                             Cmd04_reply(fr, reply);
                         break;
                     case 0x06:
-                        // reply is new, so LastFunction is always No_msg here, and every 0x06
-                        // frame is handled as a command.
-                        if (reply.LastFunction == Modbus_Functions.Fun_6_cmd)
+                        // The reply echoes the command, so a frame right after a write command is
+                        // its reply.
+                        if (_last_reply.LastFunction == Modbus_Functions.Fun_6_cmd)
                             Cmd06_reply(fr, reply);
                         else
                             Cmd06_cmd(fr, reply);

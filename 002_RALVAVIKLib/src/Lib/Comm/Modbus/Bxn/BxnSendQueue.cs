@@ -228,16 +228,19 @@ namespace Lib.Comm.Modbus.Bxn
         public string Diag()
         {
             StringBuilder sb = new StringBuilder();
-            sb.AppendLine("BxnSendQueue: Count: " + this.Count.ToString());
-            if (this.Count > 0)
+            lock (_lock)
             {
-                sb.AppendLine("Cnt No <TranNo : retries : lastaccess> dataFrame");
-                for (int i = 0; i < this.Count; i++)
+                sb.AppendLine("BxnSendQueue: Count: " + this.Count.ToString());
+                if (this.Count > 0)
                 {
-                    sb.AppendLine(i.ToString() + "  <" + this[i].DataFrame.Frame[3].ToString() + " : " +
-                            this[i].SendOutTimes.ToString() + " : " +
-                            this[i].NextAccess_time.ToString() + "> " +
-                            this[i].DataFrame.DiagFrame);
+                    sb.AppendLine("Cnt No <TranNo : retries : lastaccess> dataFrame");
+                    for (int i = 0; i < this.Count; i++)
+                    {
+                        sb.AppendLine(i.ToString() + "  <" + this[i].DataFrame.Frame[3].ToString() + " : " +
+                                this[i].SendOutTimes.ToString() + " : " +
+                                this[i].NextAccess_time.ToString() + "> " +
+                                this[i].DataFrame.DiagFrame);
+                    }
                 }
             }
 

@@ -32,6 +32,7 @@ namespace RALVAVIK.Tests
                 d.PhyAddr_bit.Rows.Cast<System.Data.DataRow>().Select(r => r["PhyAddr"].ToString()));
             Assert.Equal(4, d.PhyAddr_word.Rows.Count);
             Assert.Contains("M4 : BitAddr : 0x44", d.AddrMap.Diag);
+            Assert.Throws<NullReferenceException>(() => new B12DVM(8, 4, 2, "DL-B12-UC4").Create_addrMap());   // no DeviceInfo
 
             // free bits are handed out past the used banks, reserved bits skipped
             var a = new Cls_storageAllocator { QSize = 32, RSize = 32, DSize = 10, WSize = 4 };
@@ -39,6 +40,9 @@ namespace RALVAVIK.Tests
             Assert.Equal(68, a.Get_next_m());
             Assert.Equal(14, a.Get_next_w(3));
             Assert.Equal(17, a.Get_next_w(1));
+            var m1 = new Cls_storageAllocator { QSize = 32, RSize = 32, MSize = 1 };
+            m1.Setup_lastValue();
+            Assert.Equal(68, m1.Get_next_m());                  // 65 to 67 stay reserved past the M bank
         }
 
         [Fact]
@@ -87,12 +91,21 @@ namespace RALVAVIK.Tests
             d.FunBlocks[0] = new FunBlockData { Fun = FunEnum.msg_fun, ActionOn = "R3", Outputs = Tools_sFun.Get_json(msg) };
             Assert.Equal(new[] { 0xFF09, 35, 0x00FF, 0xFF05, 5, 0x9003, 1 }, Codes(gen.Generate(0)));
             Assert.Equal("0xFF09\tMsg", gen.Xvcode[0].Diag);
+
+            // load and move carry their condition as the master's do
+            d.FunBlocks[0] = new FunBlockData { Fun = FunEnum.load_fun, ActionOn = "R3", Outputs = Tools_sFun.Get_json(new FunLoadData { Word_load = "0x0010", Word_output = "W0" }) };
+            Assert.Equal(new[] { 0xFF0D, 35, 16, 0 }, Codes(gen.Generate(0)));
+            d.FunBlocks[0] = new FunBlockData { Fun = FunEnum.mov_fun, ActionOn = "R3", Outputs = Tools_sFun.Get_json(new FunMoveData { Word_input = "level", Word_output = "W0" }) };
+            Assert.Equal(new[] { 0xFF0E, 35, 4, 0 }, Codes(gen.Generate(0)));
         }
 
         [Fact]
         public void EntitiesAndInstallationGiveConfigCode()
         {
             var d = Device();
+            d.Create_advEntity_vCode();
+            Assert.Equal(new[] { 1, 64, 0, 5, 6, 6, 7 }, Codes(d.AdvEntity_vCode));
+            d.AdvEntities.Add(new AdvEntity { Name = "x", EntityType = (EntityEnum)2 });   // a type with no record
             d.Create_advEntity_vCode();
             Assert.Equal(new[] { 1, 64, 0, 5, 6, 6, 7 }, Codes(d.AdvEntity_vCode));
             var vm = new B12VM();

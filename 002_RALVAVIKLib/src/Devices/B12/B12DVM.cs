@@ -146,7 +146,7 @@ namespace RALVAVIK.Lib.Devices.B12
         }
         /// <summary>
         /// DeviceInfo must be set before this runs. Add_device reads it, and if it is null the
-        /// error is only logged.
+        /// error is logged and thrown on.
         /// </summary>
         public void Create_addrMap()
         {
@@ -163,6 +163,7 @@ namespace RALVAVIK.Lib.Devices.B12
             catch (Exception ex)
             {
                 Console.WriteLine("Create_addrMap: exception: " + ex.Message);
+                throw;
             }
         }
        
@@ -323,8 +324,8 @@ namespace RALVAVIK.Lib.Devices.B12
             AdvEntity_vCode.Clear();
             // Layout is the count, then for each entity its class (64 for a timer, 80 for a
             // counter), its number, the EN and DN bits and the PRE and CNT words. Other entity
-            // types emit nothing, which leaves the count out of step with the entries.
-            v.Append_num(AdvEntities.Count,"Adv entity count");
+            // types emit nothing and are left out of the count.
+            v.Append_num(AdvEntities.Count(a => a.EntityType == EntityEnum.Timer || a.EntityType == EntityEnum.Counter),"Adv entity count");
             foreach (var a in AdvEntities)
             {
                 switch (a.EntityType)

@@ -59,13 +59,13 @@ namespace RALVAVIK.Lib.Devices.B12
         }
         private void Decode()
         {
-            // Str_modifier is not reset here, so it keeps the value from the previous call.
             if (string.IsNullOrWhiteSpace(Vari_full))
             {
                 Operand = 0;
                 Vari_full = string.Empty;
                 Vari = string.Empty;
                 Modifier = ModifierType.Nothing;
+                Str_modifier = string.Empty;
                 return;
             }
             switch (Vari_full.Substring(0, 1))

@@ -52,11 +52,11 @@ namespace RALVAVIK.Lib.Devices.B12
                 if (m >= 32 && m < 32 + RSize) { return true; }
             else
             {
-                // Reserved operands only block allocation while MSize is 0. When MSize is above 0,
-                // the whole range 64 to 64+MSize counts as taken.
+                // When MSize is above 0, the whole range 64 to 64+MSize counts as taken, and the
+                // reserved operands past it stay taken as well.
                 if (MSize > 0)
                 {
-                    if (m >= 64 && m < 64 + MSize) { return true; }
+                    if ((m >= 64 && m < 64 + MSize) || Is_reserved(m)) { return true; }
                 }
                 else
                 {

@@ -270,9 +270,9 @@ namespace RALVAVIK.Lib.Devices.B12
                         string actionOn = __funBlockData.ActionOn + Get_inputs();
 
                         var data = RALVAVIK.Lib.Tools.Tools_sFun.From_json<FunLoadData>(__funBlockData.Outputs);
-                        // Unlike the master load path, this one writes no condition address after
-                        // the opcode, and the actionOn computed above is not emitted.
+                        // As in the master load path, the condition address follows the opcode.
                         __vCode_handler.Append_fun(65293);
+                        __vCode_handler.Append_addr(actionOn);
                         int num = Cls_numStr.ToInt16(data.Word_load);
                         __vCode_handler.Append_num(num, "data:" + data.Word_load);
                         __vCode_handler.Append_addr_word(data.Word_output);
@@ -285,9 +285,8 @@ namespace RALVAVIK.Lib.Devices.B12
                         string actionOn = __funBlockData.ActionOn + Get_inputs();
 
                         var data = RALVAVIK.Lib.Tools.Tools_sFun.From_json<FunMoveData>(__funBlockData.Outputs);
-                        // As with load, actionOn is computed here, which can emit input OR/AND
-                        // code, but it is not written after the opcode.
                         __vCode_handler.Append_fun(65294);
+                        __vCode_handler.Append_addr(actionOn);
                         __vCode_handler.Append_addr_word(data.Word_input);
                         __vCode_handler.Append_addr_word(data.Word_output);
 

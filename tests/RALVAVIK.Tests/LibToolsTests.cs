@@ -33,6 +33,8 @@ namespace RALVAVIK.Tests
             Assert.Equal(new byte[] { 0x12, 0x34 }, ByteArray.FromInt(0x1234, 16));
             Assert.Equal(new byte[] { 0x34, 0x12 }, ByteArray.FromInt(0x1234, 16, false));
             Assert.Equal(257, ByteArray.Sum(new byte[] { 0xFF, 2 }));
+            Assert.Equal(new byte[] { 0xFF, 0xFE }, ByteArray.FromInt(-2, 16));
+            Assert.Equal(19, ByteArray.Sum(a, 8));
             var dest = new byte[4];
             Assert.Equal(2, ByteArray.CopyData(dest, 1, 2, a, 8));
             Assert.True(ByteArray.Equal(new byte[] { 0, 9, 10, 0 }, dest));
@@ -51,6 +53,7 @@ namespace RALVAVIK.Tests
             Assert.Equal(2, ClsHexString.To_intArray(words, "12340056"));
             Assert.Equal("12340056", ClsHexString.From_intArray(words, 0, 2));
             Assert.Equal("1234", ClsHexString.From_int(0x1234));
+            Assert.Equal(-1, ClsHexString.To_intArray(words, "1234G0"));
 
             Assert.Equal("0A FF 10", ClsHexSpaceString.From_byteArray(new byte[] { 0x0A, 0xFF, 0x10 }, 0, 5));
             Assert.Equal(3, ClsHexSpaceString.To_byteArray(buf, "01 02 ff"));
@@ -108,7 +111,7 @@ namespace RALVAVIK.Tests
             Assert.Equal(new[] { "a", "b" }, arg);
             arg.Append_argument(new ClsArgument("c"));
             Assert.Equal("a|b|c", arg.Get_string("|"));
-            Assert.Equal(new[] { "NULL", "b" }, new ClsArgument(false, "X") { CS_string = ",b" });
+            Assert.Equal(new[] { "X", "X", "b", "X" }, new ClsArgument(false, "X") { CS_string = ", ,b, " });
 
             var t = new ClsDataTable();
             t.Columns.Add("a"); t.Columns.Add("b");
@@ -118,6 +121,10 @@ namespace RALVAVIK.Tests
             target.Columns.Add("b"); target.Columns.Add("a"); target.Columns.Add("c");
             t.AppendTo(target);
             Assert.Equal("4", target.Rows[1]["b"]);
+            t.Rows.Add("", "6");
+            Assert.Equal("(1,2),(3,4),(,6)", t.CS_string);
+            t.Row_append(t.Row_csString(2));
+            Assert.Equal(("", "6"), (t.Rows[3]["a"], t.Rows[3]["b"]));
             Assert.Contains("0 | System.String", t.Diag_ColumnsType);
 
             Assert.Equal("Hello world", Str.FirstCapital("  hELLO wORLD "));
@@ -192,6 +199,7 @@ namespace RALVAVIK.Tests
             File.WriteAllText(file, "title = a b\nPort = 5020\n");
             Assert.Equal("5020", ClsTOML.Get_one_parameter(file, "port", new[] { " ", "=" }));
             Assert.Equal("", ClsTOML.Get_one_parameter(file, "title", new[] { " ", "=" }));
+            Assert.Equal("a b", ClsTOML.Get_one_parameter(file, "title", new[] { "=" }));
             File.Delete(file);
         }
 

@@ -95,7 +95,7 @@ namespace RALVAVIK.Lib.Tools {
             byte[] rr = new byte[dataWidth / 8];
             for (int bb = 0; bb < dataWidth / 8; bb++) {
                 yy = xx % 0x100;
-                xx = xx / 0x100;
+                xx = xx >> 8;
                 if (isBigEndian) rr[dataWidth / 8 - bb - 1] = (byte)yy;
                 else rr[bb] = (byte)yy;
             }
@@ -103,9 +103,9 @@ namespace RALVAVIK.Lib.Tools {
         }
 
         public static int Sum(byte[] src, int offset = 0, int length = 0) {
-            // A length of 0 means src.Length bytes. The sum is a full int, not cut to a byte, so
-            // {0xFF, 0x02} gives 257.
-            if (length == 0) length = src.Length;
+            // A length of 0 means the bytes from offset to the end. The sum is a full int, not cut
+            // to a byte, so {0xFF, 0x02} gives 257.
+            if (length == 0) length = src.Length - offset;
             int sum = 0;
             for (int i = 0; i < length; i++) sum += src[i + offset];
             return sum;

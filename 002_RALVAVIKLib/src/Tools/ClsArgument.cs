@@ -5,7 +5,7 @@ namespace RALVAVIK.Lib.Tools
 {
     /// <summary>
     /// A list of strings that round-trips through a comma-separated string; the Add here drops
-    /// blank items.
+    /// blank items while blank skipping is on.
     /// </summary>
     public class ClsArgument : List<string>
     {
@@ -26,10 +26,10 @@ namespace RALVAVIK.Lib.Tools
             CS_string = cs_string; // parse the cs_string
         }
 
-        // blank string will not go into the list
+        // blank string will not go into the list, unless blank skipping is off
         public new void Add(string str)
         {
-            if (!string.IsNullOrWhiteSpace(str))
+            if (!OptionSkipBlank || !string.IsNullOrWhiteSpace(str))
                 base.Add(str);
         }
 
@@ -56,7 +56,7 @@ namespace RALVAVIK.Lib.Tools
                     if (i == -1)
                     {
                         s = index_string.Substring(startIndex);
-                        Add(s.Trim());
+                        Add(OptionSkipBlank || !string.IsNullOrWhiteSpace(s) ? s.Trim() : BlankReplacement);
                         break;
                     }
 
@@ -65,11 +65,9 @@ namespace RALVAVIK.Lib.Tools
                         Add(s2.Trim());
                     else
                     {
-                        // The "NULL" added here is dropped by nothing, but a piece of only spaces
-                        // is not empty, trims to blank, and is dropped by Add. BlankReplacement is
-                        // not used.
-                        if (string.IsNullOrEmpty(s2))
-                            Add("NULL");
+                        // A blank piece, or one of only spaces, keeps its place as BlankReplacement.
+                        if (string.IsNullOrWhiteSpace(s2))
+                            Add(BlankReplacement);
                         else
                             Add(s2.Trim());
                     }

@@ -42,11 +42,10 @@ namespace RALVAVIK.Lib.Tools
         public string Row_csString(DataRow row)
         {
             // this function only deal with two_dim cs_string
-            ClsArgument argu = new ClsArgument();
+            ClsArgument argu = new ClsArgument(false, "");
             for (int x = 0; x < Columns.Count; x++)
             {
-                // Blank cells are dropped by ClsArgument.Add, so the later cells shift left and
-                // the text no longer lines up with the columns.
+                // Blank cells are kept, so the text lines up with the columns.
                 argu.Add(row[x].ToString());
             }
             return argu.CS_string;
@@ -56,11 +55,11 @@ namespace RALVAVIK.Lib.Tools
             return Row_csString(Rows[rowNo]);
         }
         /// <summary>
-        /// The text needs at least one non-blank item for each column, or the indexer throws.
+        /// The text needs one item, blank or not, for each column, or the indexer throws.
         /// </summary>
         public void Row_append(string csString)
         {
-            ClsArgument argu = new ClsArgument(csString);
+            ClsArgument argu = new ClsArgument(false, "") { CS_string = csString };
             DataRow row = NewRow();
             for (int x = 0; x < Columns.Count; x++)
             {

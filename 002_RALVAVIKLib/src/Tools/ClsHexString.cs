@@ -13,8 +13,8 @@ namespace RALVAVIK.Lib.Tools {
         }
 
         /// <summary>
-        /// Parses pairs of hex digits into fr and returns how many bytes were written. fr must be
-        /// at least that long.
+        /// Parses pairs of hex digits into fr and returns how many bytes were written, or -1 when
+        /// the text holds a non-hex character. fr must be at least that long.
         /// </summary>
         public static int To_byteArray(byte[] fr, String xHexString) {
             Lib.Comm.ClsDataFrame_integer df = new Lib.Comm.ClsDataFrame_integer();
@@ -50,7 +50,7 @@ namespace RALVAVIK.Lib.Tools {
                         fr[i] = Int32.Parse(sHexString.Substring(i * charLen, charLen), System.Globalization.NumberStyles.HexNumber);
                 }
             }
-            catch { }
+            catch { rtn = -1; }
             return rtn;
         }
 

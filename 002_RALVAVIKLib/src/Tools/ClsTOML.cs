@@ -22,11 +22,11 @@ namespace RALVAVIK.Lib.Tools {
                             // only if splitting on any delimiter leaves exactly two pieces.
                             String[] items = line.Split(xDelimiter, StringSplitOptions.RemoveEmptyEntries);
                             if (items.Length != 2) continue;
-                            if (items[0].ToUpper() == xParameterName.ToUpper()) {
+                            if (items[0].Trim().ToUpper() == xParameterName.ToUpper()) {
                                 System.Console.WriteLine(items[0] + ":" + items[1]);
-                                // The value is not trimmed or unquoted: with delimiter "=", "port
-                                // = 5020" gives " 5020".
-                                rtnString = items[1];
+                                // The value is trimmed but not unquoted: with delimiter "=", "port
+                                // = 5020" gives "5020".
+                                rtnString = items[1].Trim();
                                 rtn = true;
                             }
                         }

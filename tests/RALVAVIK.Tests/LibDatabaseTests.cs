@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Odbc;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -61,6 +62,10 @@ namespace RALVAVIK.Tests
             Assert.Equal("NULL", MySQL.ValueList_null("null", "s"));
             Assert.Equal("''", MySQL.ValueList(DBNull.Value, "s"));
             Assert.Equal("NULL", MySQL.ValueList(5, "x"));
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try { Assert.Equal("2.5", MySQL.ValueList(2.5m, "d")); }
+            finally { CultureInfo.CurrentCulture = culture; }
 
             Sql(string.Format("INSERT INTO db_literal VALUES ({0}, {1}, {2}, {3}, {4})",
                 MySQL.ValueList("4", "i"), MySQL.ValueListString("it's"), MySQL.ValueList_null(DBNull.Value, "i"),

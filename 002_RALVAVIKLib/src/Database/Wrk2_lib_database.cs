@@ -261,9 +261,9 @@ namespace RALVAVIK.Lib.Database
                         else
                             return "0";
                     }
-                    // Decimal.ToString uses the current culture, so on a machine that uses a comma
-                    // as the decimal separator the literal has a comma in it.
-                    return Dt.ToString();
+                    // Formatted with the invariant culture, so the literal has a point as the
+                    // decimal separator whatever the machine's culture.
+                    return Dt.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
                 case "i":
                 case "I":

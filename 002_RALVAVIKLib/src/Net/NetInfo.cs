@@ -86,7 +86,7 @@ namespace RALVAVIK.Lib.Net
                 foreach (UnicastIPAddressInformation ip in oneNIC.GetIPProperties().UnicastAddresses)
                 {
                     IPAddressX localIPAddress = new IPAddressX(ip.Address);
-                    if (localIPAddress.IsIPv4Workable)
+                    if (localIPAddress.IsIPv4Workable && !worklst.Contains(oneNIC))
                         worklst.Add(oneNIC);    // sure
                 }
 

@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using B10Device;
 using RALVAVIK.Lib.Comm;
+using RALVAVIK.Lib.Comm.Channel.Udp;
 using RALVAVIK.Lib.Devices.UsrDevice;
 using RALVAVIK.Lib.Net;
 using Xunit;
@@ -31,6 +34,57 @@ namespace RALVAVIK.Tests
 
         static UsrSetting Found(UsrTcpServer xServer, byte[] xMac) =>
             xServer.XFoundDevices.SingleOrDefault(d => d.XMac.DataArray.SequenceEqual(xMac));
+
+        static string Heard(Queue<UdpPacket> xPackets) => string.Join(" ", xPackets.Select(p => p.Data.HexString));
+
+        // Two receives time out, StopReceive follows, then two datagrams arrive: a receive after
+        // them hears what the one loop took before it ended.
+        static async Task<string> HeardAfterStop(UdpClient xSocket, Func<Task<Queue<UdpPacket>>> xReceive, Action xStop)
+        {
+            await xReceive();
+            await xReceive();
+            xStop();
+            var peer = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            foreach (byte b in new byte[] { 1, 2 })
+                await peer.SendAsync(new[] { b }, 1, (IPEndPoint)xSocket.Client.LocalEndPoint);
+            await Task.Delay(100);
+            peer.Close();
+            return Heard(await xReceive());
+        }
+
+        [Fact]
+        public async Task StopReceiveEndsTheOneReceiveLoopAtItsNextDatagram()
+        {
+            var c1 = new ClsUdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            var c2 = new ClsUdpClient2(new IPEndPoint(IPAddress.Loopback, 0));
+            Assert.Equal("01", await HeardAfterStop(c1.Client, () => c1.ReceiveAsync(100), c1.StopReceive));
+            Assert.Equal("01", await HeardAfterStop(c2.Client, () => c2.ReceiveAsync(100), c2.StopReceive));
+        }
+
+        [Fact]
+        public async Task OneMsgRepliesStayApartFromLaterDatagrams()
+        {
+            var c1 = new ClsUdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            var c2 = new ClsUdpClient2(new IPEndPoint(IPAddress.Loopback, 0));
+            var peer = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            int port = ((IPEndPoint)peer.Client.LocalEndPoint).Port;
+            var echo = Task.Run(async () =>
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    var r = await peer.ReceiveAsync();
+                    await peer.SendAsync(r.Buffer, r.Buffer.Length, r.RemoteEndPoint);
+                }
+            });
+            var request = new ClsDataFrame(new byte[] { 1 });
+            var replies1 = await c1.OneMsg_Async(request, "127.0.0.1", port, 200, 1);
+            var replies2 = await c2.OneMsg_Async(request, "127.0.0.1", port, 200, 1);
+            await peer.SendAsync(new byte[] { 9 }, 1, (IPEndPoint)c1.Client.Client.LocalEndPoint);
+            await peer.SendAsync(new byte[] { 9 }, 1, (IPEndPoint)c2.Client.Client.LocalEndPoint);
+            await Task.Delay(100);
+            Assert.Equal(("01", "01"), (Heard(replies1), Heard(replies2)));
+            peer.Close();
+        }
 
         [Fact]
         public void ReadsAnAnswerAndBuildsTheSettingCommand()

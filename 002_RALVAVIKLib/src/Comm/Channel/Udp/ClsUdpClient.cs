@@ -56,10 +56,10 @@ namespace RALVAVIK.Lib.Comm.Channel.Udp
             receiveData = new Queue<UdpPacket>();
         }
         #region ReceiveLoop (receive Async regularly)
-        private async Task<int> ReceiveLoopAsync(bool toStop)
+        private async Task<int> ReceiveLoopAsync()
         {
             loopStatus = ReceiveLoopStatus.Started;
-            while (!toStop)
+            while (!toStopLoop)
             {
                 UdpReceiveResult recData = await _udp.ReceiveAsync();
                 UdpPacket uPacket = new UdpPacket();
@@ -86,7 +86,7 @@ namespace RALVAVIK.Lib.Comm.Channel.Udp
             cts.Token.Register(() => timeOutTask.TrySetCanceled());
             // One loop per socket, kept across calls: loops left from earlier calls would receive
             // into the UdpClient's one buffer at once and overwrite each other's datagrams.
-            if (receiveLoopTask == null || receiveLoopTask.IsCompleted) receiveLoopTask = ReceiveLoopAsync(toStopLoop);
+            if (receiveLoopTask == null || receiveLoopTask.IsCompleted) receiveLoopTask = ReceiveLoopAsync();
             loopStatus = ReceiveLoopStatus.Started;
             var receiveLoop = receiveLoopTask;
             await Task.WhenAny(receiveLoop, timeOutTask.Task);
@@ -179,7 +179,8 @@ namespace RALVAVIK.Lib.Comm.Channel.Udp
 
         /// <summary>
         /// Up to retry sends, each waiting the full timeout; defaults give at most 6 s. The
-        /// internal queue itself is returned, and the next SendAsync clears it.
+        /// caller gets a copy of the queue, taken under the lock, which the receive loop goes on
+        /// filling.
         /// </summary>
         public async Task<Queue<UdpPacket>> OneMsg_Async(ClsDataFrame data, string remoteAddr, int remotePort, int timeout = 2000, int retry = 3)
         {
@@ -195,7 +196,10 @@ namespace RALVAVIK.Lib.Comm.Channel.Udp
                     }
                 }
             }
-            return (receiveData);
+            lock (queueLock)
+            {
+                return (new Queue<UdpPacket>(receiveData));
+            }
         }
     }
 }

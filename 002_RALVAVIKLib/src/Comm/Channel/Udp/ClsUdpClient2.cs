@@ -30,6 +30,7 @@ namespace RALVAVIK.Lib.Comm.Channel.Udp
             Not_started, Started, Completed, Cancelled
         };
         private ReceiveLoopStatus loopStatus = ReceiveLoopStatus.Not_started;
+        private Task<int> receiveLoopTask;
 
         public ClsUdpClient2()
         {
@@ -62,10 +63,10 @@ namespace RALVAVIK.Lib.Comm.Channel.Udp
         /// Each datagram is queued together with its sender. The ReceiveAsync await takes no
         /// cancellation token.
         /// </summary>
-        private async Task<int> ReceiveLoopAsync(bool toStop)
+        private async Task<int> ReceiveLoopAsync()
         {
             loopStatus = ReceiveLoopStatus.Started;
-            while (!toStop)
+            while (!toStopLoop)
             {
                 UdpReceiveResult recData = await _udp.ReceiveAsync();
                 UdpPacket uPacket = new UdpPacket();
@@ -91,7 +92,11 @@ namespace RALVAVIK.Lib.Comm.Channel.Udp
             var cts = new CancellationTokenSource();
             cts.CancelAfter(TimeSpan.FromMilliseconds(timeOutInMillisecond));
             cts.Token.Register(() => timeOutTask.TrySetCanceled());
-            var receiveLoop = ReceiveLoopAsync(toStopLoop);
+            // One loop per socket, kept across calls: loops left from earlier calls would receive
+            // into the UdpClient's one buffer at once and overwrite each other's datagrams.
+            if (receiveLoopTask == null || receiveLoopTask.IsCompleted) receiveLoopTask = ReceiveLoopAsync();
+            loopStatus = ReceiveLoopStatus.Started;
+            var receiveLoop = receiveLoopTask;
             await Task.WhenAny(receiveLoop, timeOutTask.Task);
             int fiResult;
             if (!timeOutTask.Task.IsCanceled)
@@ -186,8 +191,8 @@ namespace RALVAVIK.Lib.Comm.Channel.Udp
 
         /// <summary>
         /// Up to retry sends. Each successful send waits the full timeout, and a failed send still
-        /// uses up an attempt. Worst case with the defaults is 3 × 2000 ms = 6 s. The internal
-        /// queue itself is returned, and the next SendAsync clears it.
+        /// uses up an attempt. Worst case with the defaults is 3 × 2000 ms = 6 s. The caller gets
+        /// a copy of the queue, taken under the lock, which the receive loop goes on filling.
         /// </summary>
         public async Task<Queue<UdpPacket>> OneMsg_Async(ClsDataFrame data, string remoteAddr, int remotePort, int timeout = 2000, int retry = 3)
         {
@@ -203,7 +208,10 @@ namespace RALVAVIK.Lib.Comm.Channel.Udp
                     }
                 }
             }
-            return (receiveData);
+            lock (queueLock)
+            {
+                return (new Queue<UdpPacket>(receiveData));
+            }
         }
 
         // Public implementation of Dispose pattern callable by consumers.

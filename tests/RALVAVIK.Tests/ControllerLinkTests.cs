@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using B10Device;
 using RALVAVIK.Lib.Comm;
 using RALVAVIK.Lib.Comm.Channel;
@@ -162,6 +163,59 @@ namespace RALVAVIK.Tests
             buf.Append(reply);
             Assert.Equal(69, channel.SkimMessage(buf, tx, rx));
             Assert.Equal(reply.DataArray, rx.DataArray);
+        }
+
+        [Fact]
+        public async Task ASplitReplyAndOneAfterAnUnansweredRequestReachTheReceive()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var channel = new TCP_Channel("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            TcpClient link = null;
+            while (listener.Pending()) link = listener.AcceptTcpClient();  // the last connect stays
+            var stream = link.GetStream();
+            ClsDataFrame tx = new DL_B10A(1).Polling_cmd()[0];
+            var reply = new ClsDataFrame(new byte[69], 67);
+            reply.Frame[0] = 1; reply.Frame[1] = 3; reply.Frame[2] = 64; reply.Frame[10] = 0x5A;
+            reply.Add_crc();
+            var rx = new ClsDataFrame(256);
+            var request = new byte[8];
+
+            var device = Task.Run(() =>
+            {
+                stream.ReadExactly(request);
+                stream.Write(reply.Frame, 0, 30);
+                Thread.Sleep(300);
+                stream.Write(reply.Frame, 30, 39);
+                stream.ReadExactly(request);       // left unanswered
+                stream.ReadExactly(request);
+                stream.Write(reply.Frame, 0, 69);
+            });
+            Assert.Equal(69, channel.SendReceive_OneMessage(tx, rx));
+            Assert.Equal(reply.DataArray, rx.DataArray);
+            Assert.Equal(-4, channel.SendReceive_OneMessage(tx, rx));
+            Assert.Equal(69, channel.SendReceive_OneMessage(tx, rx));
+            Assert.Equal(reply.DataArray, rx.DataArray);
+            await device;
+            listener.Stop();
+        }
+
+        [Fact]
+        public async Task AReceiveAfterATimeoutGetsTheLateBytes()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var client = new ClsTCPClient("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            Assert.Equal(0, await client.OpenChannelAsync());
+            var stream = listener.AcceptTcpClient().GetStream();
+            var rx = new ClsDataFrame(256);
+
+            Assert.Equal(-4, await client.ReceiveAsync(rx, 8, 1));
+            stream.Write(new byte[] { 1, 5, 48, 0, 0, 1, 3, 10 });
+            Assert.Equal(8, await client.ReceiveAsync(rx, 8, 1));
+            Assert.Equal(new byte[] { 1, 5, 48, 0, 0, 1, 3, 10 }, rx.DataArray);
+            client.Dispose();
+            listener.Stop();
         }
 
         [Fact]

@@ -109,6 +109,12 @@ namespace RALVAVIK.Lib.Comm.Channel.TCP
         /// </summary>
         private TcpClient _tcp = new TcpClient();
         private StringBuilder _diagMsg = new StringBuilder();
+        /// <summary>
+        /// A read still running when its receive timed out, and the frame it fills; the next
+        /// receive takes its bytes.
+        /// </summary>
+        private Task<int> _readTask;
+        private ClsDataFrame _readFrame;
         #endregion
 
         #region construtor
@@ -135,6 +141,7 @@ namespace RALVAVIK.Lib.Comm.Channel.TCP
         /// </summary>
         public async Task<int> OpenChannelAsync(int timeOutInMillisecond = 1000)
         {
+            _readTask = null;   // it reads the connection being replaced
             // if already connected, close the current connection
             if (IsConnected)
             {
@@ -213,8 +220,9 @@ namespace RALVAVIK.Lib.Comm.Channel.TCP
 
         /// <summary>
         /// A single read may return fewer than xExpectedLength bytes, and 0 means the peer closed.
-        /// -4 means timeout. xExpectedLength must fit in rxFrame.Frame. GetStream is outside any
-        /// try, so calling this unconnected throws.
+        /// -4 means timeout; the read then goes on, and the next receive takes its bytes.
+        /// xExpectedLength must fit in rxFrame.Frame. GetStream is outside any try, so calling
+        /// this unconnected throws.
         /// </summary>
         public async Task<int> ReceiveAsync(ClsDataFrame rxFrame, int xExpectedLength, int xTimeOutSec = 1)
         {
@@ -224,11 +232,18 @@ namespace RALVAVIK.Lib.Comm.Channel.TCP
             cts.CancelAfter(TimeSpan.FromSeconds(xTimeOutSec));
             var cs = new TaskCompletionSource<object>();
             cts.Token.Register(() => cs.TrySetCanceled());
-            var readTask = _tcp.GetStream().ReadAsync(rxFrame.Frame, 0, xExpectedLength);
+            if (_readTask == null)
+            {
+                _readFrame = rxFrame;
+                _readTask = _tcp.GetStream().ReadAsync(rxFrame.Frame, 0, xExpectedLength);
+            }
+            var readTask = _readTask;
             await Task.WhenAny(readTask, cs.Task);
             if (!cs.Task.IsCanceled)
             {
+                _readTask = null;
                 ret = readTask.Result;
+                Array.Copy(_readFrame.Frame, rxFrame.Frame, ret);   // a kept read filled an earlier frame
                 rxFrame.Length = ret; // just copy over
             }
             else ret = -4;
@@ -240,15 +255,16 @@ namespace RALVAVIK.Lib.Comm.Channel.TCP
         #region Wrapper2ASync
         /// <summary>
         /// Only a receive timeout leads to another attempt; open or send failures return at once.
-        /// Later attempts always reconnect. With retry = 2, the worst case is about 2 × (1 s open +
-        /// 1 s send + 1 s receive) = 6 s. A retry of 0 or less returns 0 without sending.
+        /// Later attempts always reconnect, and so does a call after a receive timeout, lest the
+        /// late reply be taken for this one's. With retry = 2, the worst case is about 2 × (1 s
+        /// open + 1 s send + 1 s receive) = 6 s. A retry of 0 or less returns 0 without sending.
         /// </summary>
         public async Task<int> SendReceive_OneMsgAsync(ClsDataFrame txFrame, ClsDataFrame rxFrame, int retry = 2)
         {
             int ret = 0;
             for (int i = 0; i < retry; i++)
             {
-                if (((i == 0) && (!IsConnected)) || (i > 0))
+                if (((i == 0) && (!IsConnected || _readTask != null)) || (i > 0))
                 {
                     ret = await OpenChannelAsync(1000);
                     if (ret != 0)

@@ -19,6 +19,9 @@ namespace RALVAVIK.Lib.Comm.Channel.TCP
         StringBuilder _diagMsg = new StringBuilder();
         CommErrorCounts _errCount = new CommErrorCounts();
         ClsRoundRibbonBuffer _rxBuffer = new ClsRoundRibbonBuffer(4096);
+        // A read still running when its receive timed out, and the frame it fills.
+        Task<int> _readTask;
+        ClsDataFrame _readFrame = new ClsDataFrame(256);
         string _remoteAddr;
         int _remotePort;
         private const int C_MaxError = 3;
@@ -109,6 +112,7 @@ namespace RALVAVIK.Lib.Comm.Channel.TCP
         public async Task<int> OpenChannelAsync(int xTimeOutSec=1)
         {
             int ret;
+            _readTask = null;   // it reads the connection being replaced
             try
             {
                 // The token cancels the connect after xTimeOutSec seconds, which lands in the
@@ -159,7 +163,7 @@ namespace RALVAVIK.Lib.Comm.Channel.TCP
         public async Task<int> ReceiveAsync(ClsDataFrame txFrame, ClsDataFrame rxFrame, int xExpectedLength, int xTimeOutSec = 2)
         {
             int ret = 0;
-            ClsDataFrame tempFrame = new ClsDataFrame(256);
+            ClsDataFrame tempFrame = _readFrame;
             try
             {
                 // cts_r is never passed on; the read is bounded only by the three-second cts
@@ -170,27 +174,34 @@ namespace RALVAVIK.Lib.Comm.Channel.TCP
                 var cs = new TaskCompletionSource<object>();
                 cts.Token.Register(() => cs.TrySetCanceled());
 
-                // The read has no token, so after the three-second timeout it keeps running in the
-                // background.
-                var readTask = _tcp.ReadStream.ReadAsync(tempFrame.Frame, 0, tempFrame.MaxFrameSize);
+                // A reply may come in several segments: reads go on until SkimMessage finds it,
+                // the peer closes or the three seconds are up.
+                do
+                {
+                    // The read has no token, so after the three-second timeout it keeps running;
+                    // it is kept, and the next receive takes its bytes.
+                    var readTask = _readTask ?? _tcp.ReadStream.ReadAsync(tempFrame.Frame, 0, tempFrame.MaxFrameSize);
+                    _readTask = null;
 
-                await Task.WhenAny(readTask, cs.Task);
-                if (!cs.Task.IsCanceled)
-                {
-                    // A read of 0 bytes appends nothing and SkimMessage then finds no reply
-                    // unless a full reply is already buffered.
-                    ret = readTask.Result;
-                    tempFrame.Length = ret;
-                    _rxBuffer.Append(tempFrame);
-                    // Bytes left over after a skim stay in the ring buffer and are matched on the
-                    // next receive.
-                    ret = SkimMessage(_rxBuffer, txFrame,rxFrame);
-                    if (ret < 0) ret = -4;  // no reply: a receive failure, not -1 (close)
-                }
-                else
-                {
-                    ret = -4;
-                }
+                    await Task.WhenAny(readTask, cs.Task);
+                    if (!cs.Task.IsCanceled)
+                    {
+                        // A read of 0 bytes appends nothing and SkimMessage then finds no reply
+                        // unless a full reply is already buffered.
+                        ret = readTask.Result;
+                        tempFrame.Length = ret;
+                        _rxBuffer.Append(tempFrame);
+                        // Bytes left over after a skim stay in the ring buffer and are matched on the
+                        // next receive.
+                        ret = SkimMessage(_rxBuffer, txFrame,rxFrame);
+                        if (ret < 0) ret = -4;  // no reply: a receive failure, not -1 (close)
+                    }
+                    else
+                    {
+                        _readTask = readTask;
+                        ret = -4;
+                    }
+                } while (ret == -4 && tempFrame.Length > 0 && !cs.Task.IsCanceled);
             }
             catch
             {

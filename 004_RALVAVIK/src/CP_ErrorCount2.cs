@@ -22,6 +22,10 @@ namespace RALVAVIK
 
         RALVAVIK.NSConfig.ClsConfig _config;
 
+        // the refresh of the labels, and the count of times the page has appeared and disappeared
+        Func<bool> _refresh;
+        int _shown;
+
         // --------------------------
 
         StringBuilder GetInterfaceStr()
@@ -136,9 +140,8 @@ namespace RALVAVIK
             ThisLayout.Children.Add(cmd_exit);
 
 
-            // Fires every 500 ms and always returns true, so it keeps running even after the page
-            // is popped.
-            Device.StartTimer(TimeSpan.FromMilliseconds(500), () =>
+            // Run every 500 ms while the page is shown (OnAppearing).
+            _refresh = () =>
             {
                 // for refreshing error count
                 StringBuilder sbCurrentConnection = new StringBuilder();
@@ -173,9 +176,23 @@ namespace RALVAVIK
                 lbl_totalReceiveError.Text = $"     Receive error: {_errorCount.TotalReceiveError.ToString()}";
                 lbl_totalOtherError.Text = $"     Other error: {_errorCount.TotalOtherError.ToString()}";
                 return true;
-            });
+            };
 
 
+        }
+
+        // Each appearance starts a timer that stops once the page disappears.
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            int shown = ++_shown;
+            Device.StartTimer(TimeSpan.FromMilliseconds(500), () => shown == _shown && _refresh());
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            _shown++;
         }
 
     }

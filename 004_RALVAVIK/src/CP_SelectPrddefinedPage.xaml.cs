@@ -32,8 +32,8 @@ namespace RALVAVIK
                ,
             };
             OK_button.Clicked += async (ss, ee) => {
-                // The picker's selected item names the new page; this handler reads it without a
-                // null check, so pressing OK before a choice is made throws.
+                // The picker's selected item names the new page; OK before a choice does nothing.
+                if (_inputPages.SelectedItem == null) return;
                 RoomPM _pm = new RoomPM(xMainz.XroomsPM, NSControlPoint.PageTypeEnum.PredefinePage, _inputPages.SelectedItem.ToString());
                 _pm.PredefinePageName = _inputPages.SelectedItem.ToString();
                 // The room is added in memory first, then saved, so the saved config includes it.

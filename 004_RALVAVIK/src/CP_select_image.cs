@@ -43,6 +43,14 @@ namespace RALVAVIK
 
             }
 
+            // Each row shows the view of its item's cell; the items stay the cells, so the
+            // selected item is one of listItem.
+            listView.ItemTemplate = new DataTemplate(() =>
+            {
+                ViewCell row = new ViewCell();
+                row.BindingContextChanged += (ss, ee) => row.View = ((ViewCell)row.BindingContext).View;
+                return row;
+            });
             listView.ItemsSource = listItem;  // convert list into listview
 
 

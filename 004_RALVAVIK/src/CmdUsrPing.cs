@@ -60,8 +60,8 @@ namespace RALVAVIK
                 }
                 string action = await xCurrentPage.DisplayActionSheet("Select a device", "cancel", null, yChoice);
                 // The action sheet returns the cancel label text, so this comparison must match
-                // the "cancel" argument above.
-                if (action == "cancel")
+                // the "cancel" argument above; it returns null when dismissed without a button.
+                if (action == null || action == "cancel")
                 {
                     await xCurrentPage.DisplayAlert("Info", "quit without selection", null, "OK");
                     xRootPage.XMainz.B10_net.ResumePolling();

@@ -64,9 +64,8 @@ namespace RALVAVIK
         {
             _statusMAddr = new B10_Maddr(XControlPoint.XStatusAddr);
 
-            // Non-short-circuit OR, so both sides are always evaluated; once disabled the button
-            // stays disabled on later updates, because IsEnabled is tested here.
-            if (XControlPoint.XSWAddr.Length == 0 | !IsEnabled)
+            // An empty switch address disables the button; a later valid one enables it again.
+            if (XControlPoint.XSWAddr.Length == 0)
             {
                 IsEnabled = false;
                 // Address 0 is kept so the field always holds a value when the switch address is
@@ -80,6 +79,7 @@ namespace RALVAVIK
                     throw new Exception("SW address is invalid");
 
                 _swAddr_fun5 = (int)res;
+                IsEnabled = true;
             }
 
             // Resets to the first image after an address change, so a stale status image is not

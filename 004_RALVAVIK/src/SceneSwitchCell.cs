@@ -101,11 +101,11 @@ namespace RALVAVIK
             {
                 if (On)
                 {
-                    return 0;
+                    return 1;
                 }
                 else
                 {
-                    return 1;
+                    return 0;
                 }
 
             }
@@ -130,9 +130,10 @@ namespace RALVAVIK
         int IRoomVW.XUpdateValue()
         {
             // The state is saved before clearing so the OnChanged from the reset below sees it and
-            // does not send.
+            // does not send; it is cleared after, so the next tap sends again.
             _lastValueChanged = On;
             On = false;
+            _lastValueChanged = false;
 
             return 0;
         }

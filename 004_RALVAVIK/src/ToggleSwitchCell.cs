@@ -113,15 +113,14 @@ namespace RALVAVIK
         {
             get
             {
-                // The mapping is inverted: On gives 0 and off gives 1, while the setter maps 0 to
-                // off.
+                // On gives 1 and off gives 0, as the setter maps them.
                 if (On)
                 {
-                    return 0;
+                    return 1;
                 }
                 else
                 {
-                    return 1;
+                    return 0;
                 }
 
             }

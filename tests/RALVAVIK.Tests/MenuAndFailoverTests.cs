@@ -165,6 +165,24 @@ namespace RALVAVIK.Tests
                                       && _mainz.XroomsDP.Title == "device disconnected"));
         }
 
+        [Fact]
+        public void DiagnosticsPageRefreshesOnlyWhileShown()
+        {
+            Click<CmdDisplayDiag>();
+            Assert.True(WaitFor(() => Modal is CP_ErrorCount2));
+            var page = (CP_ErrorCount2)Modal;
+            string Shown() => On(() => string.Join("\n", Texts(page.ThisLayout)));
+            Assert.True(WaitFor(() => Shown().Contains("Total Msg")));
+            On(() => { Click(page.ThisLayout.Children.OfType<Button>().Single(b => b.Text == "Exit")); return 0; });
+            Assert.True(WaitFor(() => Modal == null));
+            string closed = Shown();
+            Thread.Sleep(1500);   // the link polls on, so refreshed counts would differ
+            Assert.Equal(closed, Shown());
+
+            On(() => _app.Root.Navigation.PushModalAsync(page));
+            Assert.True(WaitFor(() => Shown() != closed), "shown again, the page refreshes again");
+        }
+
         // ---- Host name
 
         [Fact]

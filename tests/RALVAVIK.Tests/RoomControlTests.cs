@@ -70,6 +70,29 @@ namespace RALVAVIK.Tests
         }
 
         [Fact]
+        public void SceneSwitchSendsATapRightAfterAPollTurnedItOff()
+        {
+            // a cell of no room: only this test polls it
+            var scene = On(() => new SceneSwitchCell(new ClsControlPoint { XTitle = "s", XSWAddr = "R0.30" }, Rooms[0]));
+            var table = On(() => new TableView(new TableRoot { new TableSection { scene } }));
+            bool was = Bit("R0.30");
+            Do(() => Tap(scene, table));
+            Assert.True(Until(() => Bit("R0.30") != was));
+            Do(() => { Poll(scene); Tap(scene, table); });
+            Assert.True(Until(() => Bit("R0.30") == was), "the second press reached the controller");
+        }
+
+        [Fact]
+        public void PushImageButtonTakesASwitchAddressGivenAfterAnEmptyOne()
+        {
+            var button = On(() => new PushImageButton(new ClsControlPoint { XTitle = "b", XSWAddr = "", XStatusAddr = "Q1.0" },
+                new RoomPM(Rooms, PageTypeEnum.PredefinePage)));
+            bool was = Bit("R0.29");
+            Do(() => { button.XControlPoint.XSWAddr = "R0.29"; button.XControlPoint_updated(); ((IButtonController)button).SendClicked(); });
+            Assert.True(Until(() => Bit("R0.29") != was));
+        }
+
+        [Fact]
         public void DimmerSlideWritesItsLevelAndShowsTheDimmersReport()
         {
             LoadBook(b => b.XPages[0].XControlPoints.AddRange(new[] { DimmerOnOff(), Dimmer("Dimmer", "Q3.LB") }));
@@ -215,6 +238,8 @@ namespace RALVAVIK.Tests
             _answers.Enqueue("predefined page");
             Do(() => Tool("Add new page"));
             var predefined = Modal<CP_SelectPrddefinedPage>();
+            Assert.Empty(LoopErrors(() => Click(predefined, "OK")));   // no page chosen: the page stays
+            Assert.Same(predefined, On(() => Root.Navigation.ModalStack.Last()));
             Do(() => { Find<PredefinedPagePicker>(predefined).SelectedItem = "Diagnostic"; Click(predefined, "OK"); });
             Assert.True(Until(() => Saved().XPages.Count == 4 && Mainz.XroomsDP.Children.Count == 4));
             var pages = Saved().XPages;
@@ -294,15 +319,33 @@ namespace RALVAVIK.Tests
         }
 
         [Fact]
-        public void ToggleSwitchCellsValueIsTheInverseOfItsSwitch()
+        public void ToggleSwitchCellsValueIsItsSwitch()
         {
             var cell = On(() => new ToggleSwitchCell(new ClsControlPoint { XTitle = "t", XSWAddr = "R0.31", XStatusAddr = "R1.0" }, Rooms[0]));
             IRoomVW view = cell;
             Do(() => cell.On = true);
-            Assert.Equal(0, On(() => view.XValue));
-            Do(() => view.XValue = view.XValue);   // written back, the value turns the switch off
-            Assert.False(On(() => cell.On));
             Assert.Equal(1, On(() => view.XValue));
+            Do(() => view.XValue = view.XValue);   // written back, the value keeps the switch on
+            Assert.True(On(() => cell.On));
+            Do(() => cell.On = false);
+            Assert.Equal(0, On(() => view.XValue));
+        }
+
+        [Fact]
+        public void AnUnsupportedControlPointIsSkippedWithAnAlertAndTheRestOfTheBookBuilds()
+        {
+            _answers.Enqueue("ok");
+            LoadBook(b => b.XPages[0].XControlPoints.Insert(1, new ClsControlPoint { XType = ControlPoint_Types.UpDownType, XTitle = "Blind" }));
+            Assert.True(Until(() => _answers.IsEmpty), "the alert is shown");
+            Assert.Equal(new[] { 3, 2 }, On(() => Rooms.Select(r => r.Count).ToArray()));
+        }
+
+        [Fact]
+        public void SelectImageListShowsEachSchemesIconAndName()
+        {
+            var rows = On(() => ((ITemplatedItemsView<Cell>)Find<ListView>(new CP_select_image(Mainz, Rooms[1][0]))).TemplatedItems
+                .Select(c => string.Join(" ", All(c).Select(e => e is Image i ? Image(i.Source) : (e as Label)?.Text).Where(t => t != null))).ToArray());
+            Assert.Equal(Rooms.Image_dicts.Select(d => d.Value[1] + " " + d.Key), rows);
         }
 
         [Theory]
@@ -361,6 +404,17 @@ namespace RALVAVIK.Tests
         void Answer(HostDialog d)
         {
             if (_answers.TryDequeue(out string choice)) d.Answer(choice);
+        }
+
+        // the exceptions that reach the main loop (on a device they stop the app) while a runs there
+        List<Exception> LoopErrors(Action a)
+        {
+            var errors = new List<Exception>();
+            var report = _app.Host.Loop.Error;
+            _app.Host.Loop.Error = errors.Add;
+            try { Do(a); Do(() => { }); }
+            finally { _app.Host.Loop.Error = report; }
+            return errors;
         }
 
         bool Bit(string addr) => Level(addr) != 0;

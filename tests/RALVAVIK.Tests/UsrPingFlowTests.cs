@@ -130,6 +130,23 @@ namespace RALVAVIK.Tests
         }
 
         [Fact]
+        public void DismissingTheDeviceListQuitsAndPollingGoesOn()
+        {
+            var m = StartModule("0A0B0C0D0E83", "127.0.8.4");
+            try
+            {
+                Tap(MenuButton<CmdUsrPing>());
+                Answer(Dialog("Select a device"), null);      // dismissed without a button
+                var alert = Dialog("Info");
+                Assert.Equal("quit without selection", alert.Message);
+                Answer(alert, "OK");
+                int sent = Mainz.B10_net.XErrorCount.TotalMsg;
+                Assert.True(_app.Host.WaitUntil(() => Mainz.B10_net.XErrorCount.TotalMsg > sent + 2, TimeSpan.FromSeconds(10)), "polling resumed");
+            }
+            finally { m.Stop(); }
+        }
+
+        [Fact]
         public void ChangeIpSetsTheModuleChecksItAndMovesTheLinkThere()
         {
             var m = StartModule("0A0B0C0D0E81", "127.0.8.2");

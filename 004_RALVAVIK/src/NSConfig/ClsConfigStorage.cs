@@ -5,6 +5,7 @@ using System.IO;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
 using RALVAVIK.NSControlPoint;
+using Xamarin.Forms;
 
 
 namespace RALVAVIK.NSConfig
@@ -224,10 +225,10 @@ namespace RALVAVIK.NSConfig
                                     break;
 
                                 default:
-                                    // The alert is awaited, so the build pauses until it is
-                                    // dismissed. The point is skipped, with one alert per
-                                    // unsupported point.
-                                    await xMainz.XrootPage.DisplayAlert("Alert!", "NSConfig.XGet_RoomsPM_Async error\n" + ctrlPoint.XType.ToString() + "has not yet implemented", "ok", null);
+                                    // The alert goes to the main thread, which XGet_RoomsPM holds
+                                    // until the build ends, so it is shown then and not awaited.
+                                    // The point is skipped, with one alert per unsupported point.
+                                    Device.BeginInvokeOnMainThread(() => xMainz.XrootPage.DisplayAlert("Alert!", "NSConfig.XGet_RoomsPM_Async error\n" + ctrlPoint.XType.ToString() + "has not yet implemented", "ok"));
 
                                     break;
                             }
@@ -246,7 +247,7 @@ namespace RALVAVIK.NSConfig
                                     break;
 
                                 default:
-                                    await xMainz.XrootPage.DisplayAlert("Alert!", "NSConfig.XGet_RoomsPM_Async error\n" + ctrlPoint.XType.ToString() + "has not yet implemented", "ok", null);
+                                    Device.BeginInvokeOnMainThread(() => xMainz.XrootPage.DisplayAlert("Alert!", "NSConfig.XGet_RoomsPM_Async error\n" + ctrlPoint.XType.ToString() + "has not yet implemented", "ok"));
 
                                     break;
                             }

@@ -136,16 +136,19 @@ namespace RALVAVIK
 
                     if (!_error)
                     {
-                        _config.XUsrIP = _usrIP.Text;
                         // Convert.ToInt32 throws on non-numeric or out-of-range text; the catch
-                        // below shows the message and the page stays open.
-                        _config.XUsrPort = Convert.ToInt32(_usrPort.Text);
+                        // below shows the message and the page stays open. Both ports are
+                        // converted before any field is written, so the config stays as it was.
+                        int _usrPortNo = Convert.ToInt32(_usrPort.Text);
+                        int _hostPortNo = Convert.ToInt32(_hostPort.Text);
+                        _config.XUsrIP = _usrIP.Text;
+                        _config.XUsrPort = _usrPortNo;
                         _config.XGateway = _gateway.Text;
                         _config.XHostName = _hostName.Text;
                         // MapToIPv4 turns an IPv4-mapped IPv6 address into dotted IPv4 text.
                         _config.XResolvedIP = _host_ip.ResolvedAddr[0].MapToIPv4().ToString();
 
-                        _config.XHostPort = Convert.ToInt32(_hostPort.Text);
+                        _config.XHostPort = _hostPortNo;
                         _config.XEnable_wifi = chk_wifi.IsChecked;
                         _config.XEnableInternet = chk_internet.IsChecked;
 

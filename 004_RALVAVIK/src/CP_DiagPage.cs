@@ -22,8 +22,7 @@ namespace RALVAVIK
             try
             {
                 String _myRootFolder = new ClsFileSys().RootFolder;
-                // This shows the parent folder of the root path, not its last segment.
-                ThisLayout.Children.Add(new Label { Text = $"Name: {Path.GetDirectoryName(_myRootFolder)}" });
+                ThisLayout.Children.Add(new Label { Text = $"Name: {Path.GetFileName(_myRootFolder)}" });
                 ThisLayout.Children.Add(new Label { Text = $"Path: {Path.GetFullPath(_myRootFolder)}" });
                 // ElementAt(0) throws on an empty spm; the catch below turns that into an error
                 // label.

@@ -18,12 +18,12 @@ namespace RALVAVIK
                 p1.BindingContext = vmPage;
                 // The string format wraps the bound value in the caption at display time, so the
                 // view model supplies only the number.
-                p1.SetBinding(Label.TextProperty, "TotalMsg", BindingMode.Default, null, "Total OK Msg: {0} ");
+                p1.SetBinding(Label.TextProperty, "TotalMsg", BindingMode.Default, null, "Total Msg: {0} ");
                 ThisLayout.Children.Add(p1);
 
                 var p2 = new Label();
                 p2.BindingContext = vmPage;
-                p2.SetBinding(Label.TextProperty, "Total_OKMsg");
+                p2.SetBinding(Label.TextProperty, "Total_OKMsg", BindingMode.Default, null, "Total OK Msg: {0} ");
                 ThisLayout.Children.Add(p2);
             }
             catch (Exception ex)

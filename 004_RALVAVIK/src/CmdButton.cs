@@ -62,12 +62,10 @@ namespace RALVAVIK
             _okButton.Clicked += async (ss, ee) =>
                 {
                     bool do0=false;
-                    // A null title is replaced by a message shown in the entry, so the next check
-                    // never sees null.
-                    if( _title.Text== null) { _title.Text = "is null"; do0 = true; }
-                    // The placeholder texts written here are not blank, so a second OK press
-                    // passes this check and saves them as the title.
-                    if (_title.Text.Trim().Length == 0) { _title.Text  = "Is Blank"; do0 = true; }
+                    // A null title is emptied, so the next check marks it too. The message shows as
+                    // the entry's placeholder, so a second OK press still finds the title blank.
+                    if( _title.Text== null) { _title.Text = ""; do0 = true; }
+                    if (_title.Text.Trim().Length == 0) { _title.Text = ""; _title.Placeholder = "Is Blank"; do0 = true; }
 
                     if (_inputAddr.SelectedItem == null) { _inputAddr.Title = "No switch selected"; do0 = true; }
                     if (_outputAddr.SelectedItem == null) { _outputAddr.Title = "No switch selectted"; do0 = true; }

@@ -31,10 +31,8 @@ namespace RALVAVIK
                         xRootPage.Set_homepage();
                         break;
                     case "remove configFile":
-                        // The return value is ignored, so the alert says the file was removed
-                        // whether or not removal worked.
                         int ret = xRootPage.XMainz.XConfigStorage.RemoveConfig();
-                        await xCurrentPage.DisplayAlert("Info", "Config file has removed", null, "OK");
+                        await xCurrentPage.DisplayAlert("Info", ret == 0 ? "Config file has removed" : "fail to remove config file", null, "OK");
                         break;
                     case "dns":
                         HostName_Ip hostip = new HostName_Ip("dns-test.example");

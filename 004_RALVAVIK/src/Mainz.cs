@@ -187,10 +187,12 @@ namespace RALVAVIK
         }
         public async Task<int> XGenerate_RoomsDP_from_Config()
         {
+            // The rooms are rebuilt from the config in memory even when the read fails (clear
+            // config rests on it); the read's result is returned.
             int ret = _configStorage.ReadConfig();
             XroomsPM = _configStorage.XGet_RoomsPM(this);
             GenerateRoomsDP();
-            return 0;
+            return ret;
         }
     }
 }

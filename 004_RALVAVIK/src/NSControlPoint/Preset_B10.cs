@@ -135,7 +135,7 @@ namespace RALVAVIK.NSControlPoint
             _page1.XControlPoints.Add(
                 ToggleControlPoint("Switch R0.7", "R0.7", "Q1.7"));
             var _page2 = new ClsControlPage();
-            _page2.XPageTitle = "Page 1";
+            _page2.XPageTitle = "Page 2";
             _page2.XControlPoints.Add(
                 ToggleControlPoint("Switch R0.8", "R0.8", "Q2.0"));
             _page2.XControlPoints.Add(
@@ -232,7 +232,7 @@ namespace RALVAVIK.NSControlPoint
             _page1.XControlPoints.Add(
                 SceneControlPoint("Switch R0.7", "R0.7"));
             var _page2 = new ClsControlPage();
-            _page2.XPageTitle = "Page 1";
+            _page2.XPageTitle = "Page 2";
             _page2.XControlPoints.Add(
                 ToggleControlPoint("Switch R0.8", "R0.8", "Q2.0"));
             _page2.XControlPoints.Add(

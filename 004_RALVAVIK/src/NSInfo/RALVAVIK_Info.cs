@@ -103,8 +103,8 @@ namespace RALVAVIK.NSInfo
                     {
                         // The +1 skips one separator after the marker, then the first
                         // space-delimited word is kept. For example, "RALVAVIK version 1.0.9 build 3"
-                        // yields "1.0.9".
-                        string _t1 = _line.Substring(_start + c_checkStr.Length + 1).Trim();
+                        // yields "1.0.9"; a line ending with the marker yields "".
+                        string _t1 = _line.Substring(Math.Min(_start + c_checkStr.Length + 1, _line.Length)).Trim();
                         int _end = _t1.IndexOf(" ");
                         _ret = _end == -1 ? _t1 : _t1.Substring(0,_end);
                         break;

@@ -149,12 +149,12 @@ namespace RALVAVIK.Lib3.Pages.Net
                         xbyte[3] = (byte)Convert.ToInt32(_lastDigit.Text);
 
                         // A port that is not an integer makes Convert.ToInt32 throw. The catch
-                        // then leaves the dialog open, with no exit and no message.
+                        // then leaves the dialog open and says so.
                         try
                         {
                             this.OnExiting(new Enter_IPAddr_EventArg() { Address = new IPAddress(xbyte).ToString(), Port = Convert.ToInt32(_port.Text), Cancelled = false });
                         }
-                        catch { }
+                        catch { _errorMsg.Text = "port number [" + _port.Text + "] is not valid"; }
                     }
                 };
                 content.Children.Add(ok);

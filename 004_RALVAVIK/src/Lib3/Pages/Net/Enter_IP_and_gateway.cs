@@ -173,8 +173,8 @@ namespace RALVAVIK.Lib3.Pages.Net
                     bb[3] = (byte)Convert.ToInt32(_lastDigitCell.Text);
                     byte[] gg = intface.HostIP.GetAddressBytes();
                     gg[3] = (byte)Convert.ToInt32(_gatewayLastDigitCell.Text);
-                    // A non-numeric port makes Convert throw inside this try, and the page then
-                    // stays open with no error message.
+                    // A non-numeric port makes Convert throw inside this try; the page then stays
+                    // open and says so.
                     try
                     {
                         this.OnExiting(new Enter_IP_and_gateway_EventArg
@@ -185,7 +185,7 @@ namespace RALVAVIK.Lib3.Pages.Net
                             Cancelled = false,
                         });
                     }
-                    catch { }
+                    catch { _errorMsg.Text = "port number [" + _portCell.Text + "] is not valid"; }
                 };
                 st.Children.Add(_Ok);
                 //

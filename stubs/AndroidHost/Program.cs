@@ -1,4 +1,4 @@
-// Stand-in for the Android head of RALVAVIK (003_RALVAVIKDroid: its MainActivity and the Xamarin.Forms Android
+// Stand-in for the Android head of RALVAVIK (RALVAVIKDroid: its MainActivity and the Xamarin.Forms Android
 // renderer), which this machine can neither build nor run. A console program: it sets up Xamarin.Forms with stand-in
 // platform services (HostPlatform, MainLoop), loads the app as LoadApplication(new App()) does, prints the page on
 // screen and takes typed commands for taps, text, values, swipes, long presses, the toolbar, the side menu and back

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Windows;
 
 using Xamarin.Forms;
 using RALVAVIK.Lib.Net;

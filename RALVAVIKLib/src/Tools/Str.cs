@@ -16,8 +16,8 @@ namespace RALVAVIK.Lib.Tools
             {
                 string trimmed = a.Trim().ToLower();
                 string c = trimmed.Substring(0, 1).ToUpper();
-                string model_name = trimmed.Substring(1);
-                return c + model_name;
+                string rest = trimmed.Substring(1);
+                return c + rest;
             }
         }
     }

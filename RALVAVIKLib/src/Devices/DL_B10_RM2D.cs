@@ -28,11 +28,11 @@ namespace RALVAVIK.Lib.Devices
 
             //fun 03 modbus read hreg addr256, 16
             Modbus_dataFrame modbus_read_hreg256 = new Modbus_dataFrame();
-            modbus_read_hreg256.Modbus_fun03_cmd((int)Modbus_No, 256, 16);
+            modbus_read_hreg256.Modbus_fun03_cmd(Modbus_No, 256, 16);
             frame_list.Add(modbus_read_hreg256.DataFrame);
 
             Modbus_dataFrame modbus_read_hreg512 = new Modbus_dataFrame();
-            modbus_read_hreg512.Modbus_fun03_cmd((int)Modbus_No, 512, 3);
+            modbus_read_hreg512.Modbus_fun03_cmd(Modbus_No, 512, 3);
             frame_list.Add(modbus_read_hreg512.DataFrame);
 
             Modbus_dataFrame modbus_awo = new Modbus_dataFrame();

@@ -17,7 +17,7 @@ namespace RALVAVIK.Lib.Devices
         {
             var frame_list = Polling_data();
             Modbus_dataFrame modbus_fun03 = new Modbus_dataFrame();
-            modbus_fun03.Modbus_fun03_cmd((int)Modbus_No, b33_start, b33_length);
+            modbus_fun03.Modbus_fun03_cmd(Modbus_No, b33_start, b33_length);
             frame_list.Add(modbus_fun03.DataFrame);
 
             return frame_list;

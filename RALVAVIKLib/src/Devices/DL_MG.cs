@@ -20,7 +20,7 @@ namespace RALVAVIK.Lib.Devices
             List<ClsDataFrame> frame_list = new List<ClsDataFrame>();
 
             Modbus_dataFrame modbus_fun03 = new Modbus_dataFrame();
-            modbus_fun03.Modbus_fun03_cmd((int)Modbus_No, 0, 8);
+            modbus_fun03.Modbus_fun03_cmd(Modbus_No, 0, 8);
             frame_list.Add(modbus_fun03.DataFrame);
 
             return frame_list;

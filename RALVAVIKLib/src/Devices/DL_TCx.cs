@@ -23,7 +23,7 @@ namespace RALVAVIK.Lib.Devices
             List<ClsDataFrame> frame_list = new List<ClsDataFrame>();
 
             Modbus_dataFrame modbus_fun03 = new Modbus_dataFrame();
-            modbus_fun03.Modbus_fun03_cmd((int)Modbus_No, tc_start, tc_length);
+            modbus_fun03.Modbus_fun03_cmd(Modbus_No, tc_start, tc_length);
             frame_list.Add(modbus_fun03.DataFrame);
 
             return frame_list;

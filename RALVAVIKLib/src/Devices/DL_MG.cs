@@ -12,15 +12,14 @@ namespace RALVAVIK.Lib.Devices
         const int mg_length = 8;
 
         /// <summary>
-        /// One function 03 read of holding registers 0 to 7 (8 registers). The literals match
-        /// mg_start and mg_length.
+        /// One function 03 read of holding registers 0 to 7 (8 registers).
         /// </summary>
         public override List<ClsDataFrame> Polling_cmd()
         {
             List<ClsDataFrame> frame_list = new List<ClsDataFrame>();
 
             Modbus_dataFrame modbus_fun03 = new Modbus_dataFrame();
-            modbus_fun03.Modbus_fun03_cmd(Modbus_No, 0, 8);
+            modbus_fun03.Modbus_fun03_cmd(Modbus_No, mg_start, mg_length);
             frame_list.Add(modbus_fun03.DataFrame);
 
             return frame_list;

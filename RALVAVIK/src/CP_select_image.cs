@@ -29,7 +29,7 @@ namespace RALVAVIK
                 StackLayout rowLayout = new StackLayout { Orientation = StackOrientation.Horizontal };
 
                 // row image icon
-                rowLayout.Children.Add(new Image { Source = (ImageSource)kvp.Value[1], HorizontalOptions = LayoutOptions.Start });
+                rowLayout.Children.Add(new Image { Source = kvp.Value[1], HorizontalOptions = LayoutOptions.Start });
 
                 // row label
                 rowLayout.Children.Add(new Label { Text = kvp.Key, HorizontalOptions = LayoutOptions.Center });

@@ -97,7 +97,7 @@ namespace RALVAVIK.Lib3.Pages.Net
                 CommInterface intface = local_net.FirstCommInterface;
                 var position = intface.HostIP.GetAddressBytes();
                 // use last digit as default
-                int default_last_digit = ((System.Net.IPAddress)new IPAddressX(n1)).GetAddressBytes()[3];
+                int default_last_digit = new IPAddressX(n1).GetAddressBytes()[3];
                 int default_port = n2;
 
                 // box

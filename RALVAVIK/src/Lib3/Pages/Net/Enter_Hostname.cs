@@ -35,8 +35,7 @@ namespace RALVAVIK.Lib3.Pages.Net
             bool XEnableInternet)
         {
             Enter_Hostname pp = new Enter_Hostname(xTitle, xRootPage, xHostName, xHostPort, XEnableInternet);
-            Enter_Hostname_EventArg ret = await pp.ExecuteAsync();
-            return ret;
+            return await pp.ExecuteAsync();
         }
         #endregion
         #region constructor: Enter_Hostname

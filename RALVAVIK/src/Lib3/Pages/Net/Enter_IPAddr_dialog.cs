@@ -23,8 +23,7 @@ namespace RALVAVIK.Lib3.Pages.Net
         static public async Task<Enter_IPAddr_EventArg> DisplayDialogAsync(string xTitle, RootPage xRootPage)
         {
             Enter_IPAddr dialog = new Enter_IPAddr(xTitle, xRootPage);
-            Enter_IPAddr_EventArg ret = await dialog.ExecuteAsync();
-            return ret;
+            return await dialog.ExecuteAsync();
         }
 
 

@@ -35,8 +35,7 @@ namespace RALVAVIK.Lib3.Pages.Net
             string xGateway)
         {
             Enter_IP_and_gateway pp = new Enter_IP_and_gateway(xTitle, xRootPage, xOriginalAddr, xOriginalPort, xGateway);
-            Enter_IP_and_gateway_EventArg ret = await pp.ExecuteAsync();
-            return ret;
+            return await pp.ExecuteAsync();
         }
         #endregion
         #region constructor: Enter_IP_and_gateway

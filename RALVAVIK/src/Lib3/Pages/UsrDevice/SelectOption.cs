@@ -35,8 +35,7 @@ namespace RALVAVIK.Lib3.Pages.UsrDevice
         {
             // Each call makes its own dialog, page and wait handle.
             SelectOption dialog = new SelectOption(xRootPage, selectedDevice);
-            SelectOption_enum ret = await dialog.ExecuteAsync();
-            return ret;
+            return await dialog.ExecuteAsync();
         }
 
 

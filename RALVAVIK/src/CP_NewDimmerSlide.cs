@@ -12,7 +12,6 @@ namespace RALVAVIK
     {
         public CP_NewDimmerSlide(Mainz xMainz, RoomDP xRoomDP)
         {
-            RoomDP _dp = xRoomDP;
             StackLayout sl = new StackLayout();
             Content = sl;
             sl.Padding = 10;
@@ -67,8 +66,7 @@ namespace RALVAVIK
                 IRoomVW vs = new SliderCell(cp, xRoomDP.XroomPM);
 
 
-                RoomPM _pm = _dp.XroomPM;
-                _pm.Add(vs);
+                xRoomDP.XroomPM.Add(vs);
 
                 // The save comes before closing, so the rebuilt home page shows the slider.
                 await xMainz.XSave_RoomsPM_into_Config();

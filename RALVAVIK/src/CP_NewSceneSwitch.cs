@@ -11,7 +11,6 @@ namespace RALVAVIK
     {
         public CP_NewSceneSwitch(Mainz xMainz, RoomDP xRoomDP)
         {
-            RoomDP _dp = xRoomDP;
             StackLayout sl = new StackLayout();
             Content = sl;
             sl.Padding = 10;
@@ -54,8 +53,7 @@ namespace RALVAVIK
                 IRoomVW vs = new SceneSwitchCell(cp, xRoomDP.XroomPM);
 
 
-                RoomPM _pm = _dp.XroomPM;
-                _pm.Add(vs);
+                xRoomDP.XroomPM.Add(vs);
 
                 // The configuration is saved before closing, so the rebuilt home page includes the
                 // new scene switch.

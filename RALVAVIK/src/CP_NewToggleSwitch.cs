@@ -12,7 +12,6 @@ namespace RALVAVIK
     {
         public CP_NewToggleSwitch(Mainz xMainz, RoomDP xRoomDP)
         {
-            RoomDP _dp = xRoomDP;
             StackLayout sl = new StackLayout();
             Content = sl;
             sl.Padding = 10;
@@ -62,8 +61,7 @@ namespace RALVAVIK
                 IRoomVW vs = new ToggleSwitchCell(cp, xRoomDP.XroomPM);
 
 
-                RoomPM _pm = _dp.XroomPM;
-                _pm.Add(vs);
+                xRoomDP.XroomPM.Add(vs);
 
                 // The save comes before closing and rebuilding, so the home page reflects the new
                 // switch.

@@ -61,17 +61,17 @@ namespace RALVAVIK
             };
             _okButton.Clicked += async (ss, ee) =>
                 {
-                    bool do0=false;
+                    bool _missingInput=false;
                     // A null title is emptied, so the next check marks it too. The message shows as
                     // the entry's placeholder, so a second OK press still finds the title blank.
-                    if( _title.Text== null) { _title.Text = ""; do0 = true; }
-                    if (_title.Text.Trim().Length == 0) { _title.Text = ""; _title.Placeholder = "Is Blank"; do0 = true; }
+                    if( _title.Text== null) { _title.Text = ""; _missingInput = true; }
+                    if (_title.Text.Trim().Length == 0) { _title.Text = ""; _title.Placeholder = "Is Blank"; _missingInput = true; }
 
-                    if (_inputAddr.SelectedItem == null) { _inputAddr.Title = "No switch selected"; do0 = true; }
-                    if (_outputAddr.SelectedItem == null) { _outputAddr.Title = "No switch selectted"; do0 = true; }
+                    if (_inputAddr.SelectedItem == null) { _inputAddr.Title = "No switch selected"; _missingInput = true; }
+                    if (_outputAddr.SelectedItem == null) { _outputAddr.Title = "No switch selectted"; _missingInput = true; }
                     // Any failed field stops the save; the messages stay visible so the user can
                     // correct them.
-                    if (do0) return;
+                    if (_missingInput) return;
                     _cp.XTitle = _title.Text;
                     _cp.XSWAddr = _inputAddr.SelectedItem.ToString();
                     _cp.XStatusAddr = _outputAddr.SelectedItem.ToString();

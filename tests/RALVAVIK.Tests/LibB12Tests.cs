@@ -84,7 +84,7 @@ namespace RALVAVIK.Tests
             master.DT_bit.Rows.Add("Toggle", "Q2");
             master.DT_word.Rows.Add("Load", "0x0010", "W0");
             d.FunBlocks[0] = new FunBlockData { Fun = FunEnum.master_fun, ActionOn = "R3", Outputs = Tools_sFun.Get_json(master) };
-            var gen = new VCodeGenerator1(d);
+            var gen = new VCodeGenerator(d);
             Assert.Equal(new[] { 0xFF07, 35, 0xFFE0, 0, 0xFFE2, 2, 0xFFEF, 0xFF0D, 35, 16, 0 }, Codes(gen.Generate(0)));
 
             var msg = new FunMsgData { DeviceNo = 5, MsgCmd = "05-R", Operand = 3, VariName = "lamp" };

@@ -295,7 +295,7 @@ namespace RALVAVIK.Lib.Devices.B12
         /// </summary>
         public void Create_funBLock_vCode()
         {
-            var vc = new VCodeGenerator1(this);
+            var vc = new VCodeGenerator(this);
             for (int i=0; i<this.FunBlocks.Count; i++)
             {
                 try

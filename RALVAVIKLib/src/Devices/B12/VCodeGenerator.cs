@@ -6,7 +6,7 @@ namespace RALVAVIK.Lib.Devices.B12
 {
     //2020.11.17:測試元jsons 轉 vCode
     //EX: B+6F,02 圖案上有兩個controller,則outputno=0,1 . 
-    public class VCodeGenerator1
+    public class VCodeGenerator
     {
         B12DVM __targetDevice;
         int __funBlock_pos;
@@ -17,11 +17,11 @@ namespace RALVAVIK.Lib.Devices.B12
         /// Each call to Generate replaces Xvcode and __vCode_handler, so a list returned earlier
         /// stays as it was but the public fields then refer to the newest block only.
         /// </summary>
-        public VCodeGenerator1(B12DVM device)
+        public VCodeGenerator(B12DVM device)
         {
             __targetDevice = device;
         }
-        // vCode generator 1
+        // vCode generator
         string Get_inputs()
         {
             // The sixteen inputs form four groups of four; each group is ORed (65297) and the

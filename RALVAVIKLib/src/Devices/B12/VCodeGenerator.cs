@@ -52,18 +52,18 @@ namespace RALVAVIK.Lib.Devices.B12
                 case 2:
                     // The first AND writes the shared storage and each later AND folds one more
                     // group into it, e.g. three groups give (g0 AND g1) AND g2 in storage.
-                    __vCode_handler.Append_OpCode3(65296, singleInputs[__hasParameter[0]], singleInputs[__hasParameter[1]], storage);
+                    __vCode_handler.Append_OpCode3(OpCode.xAnd, singleInputs[__hasParameter[0]], singleInputs[__hasParameter[1]], storage);
                     finalOutput = storage;
                     break;
                 case 3:
-                    __vCode_handler.Append_OpCode3(65296, singleInputs[__hasParameter[0]], singleInputs[__hasParameter[1]], storage);
-                    __vCode_handler.Append_OpCode3(65296, singleInputs[__hasParameter[2]], storage, storage);
+                    __vCode_handler.Append_OpCode3(OpCode.xAnd, singleInputs[__hasParameter[0]], singleInputs[__hasParameter[1]], storage);
+                    __vCode_handler.Append_OpCode3(OpCode.xAnd, singleInputs[__hasParameter[2]], storage, storage);
                     finalOutput = storage;
                     break;
                 case 4:
-                    __vCode_handler.Append_OpCode3(65296, singleInputs[__hasParameter[0]], singleInputs[__hasParameter[1]], storage);
-                    __vCode_handler.Append_OpCode3(65296, singleInputs[__hasParameter[2]], storage, storage);
-                    __vCode_handler.Append_OpCode3(65296, singleInputs[__hasParameter[3]], storage, storage);
+                    __vCode_handler.Append_OpCode3(OpCode.xAnd, singleInputs[__hasParameter[0]], singleInputs[__hasParameter[1]], storage);
+                    __vCode_handler.Append_OpCode3(OpCode.xAnd, singleInputs[__hasParameter[2]], storage, storage);
+                    __vCode_handler.Append_OpCode3(OpCode.xAnd, singleInputs[__hasParameter[3]], storage, storage);
                     finalOutput = storage;
                     break;
             }
@@ -101,20 +101,20 @@ namespace RALVAVIK.Lib.Devices.B12
                         __hasParameter.Add(or_num);
                         break;
                     case 2:
-                        __vCode_handler.Append_OpCode3(65297, containValidvalue[0], containValidvalue[1], orStorage);
+                        __vCode_handler.Append_OpCode3(OpCode.X_Or, containValidvalue[0], containValidvalue[1], orStorage);
                         singleInputs[or_num] = orStorage;
                         __hasParameter.Add(or_num);
                         break;
                     case 3:
-                        __vCode_handler.Append_OpCode3(65297, containValidvalue[0], containValidvalue[1], orStorage);
-                        __vCode_handler.Append_OpCode3(65297, containValidvalue[2], orStorage, orStorage);
+                        __vCode_handler.Append_OpCode3(OpCode.X_Or, containValidvalue[0], containValidvalue[1], orStorage);
+                        __vCode_handler.Append_OpCode3(OpCode.X_Or, containValidvalue[2], orStorage, orStorage);
                         singleInputs[or_num] = orStorage;
                         __hasParameter.Add(or_num);
                         break;
                     case 4:
-                        __vCode_handler.Append_OpCode3(65297, containValidvalue[0], containValidvalue[1], orStorage);
-                        __vCode_handler.Append_OpCode3(65297, containValidvalue[2], orStorage, orStorage);
-                        __vCode_handler.Append_OpCode3(65297, containValidvalue[3], orStorage, orStorage);
+                        __vCode_handler.Append_OpCode3(OpCode.X_Or, containValidvalue[0], containValidvalue[1], orStorage);
+                        __vCode_handler.Append_OpCode3(OpCode.X_Or, containValidvalue[2], orStorage, orStorage);
+                        __vCode_handler.Append_OpCode3(OpCode.X_Or, containValidvalue[3], orStorage, orStorage);
                         singleInputs[or_num] = orStorage;
                         __hasParameter.Add(or_num);
                         break;
@@ -151,24 +151,24 @@ namespace RALVAVIK.Lib.Devices.B12
             data.DT_bit.Update_list();
             if (data.DT_bit.On_list.Count > 0)
             {
-                __vCode_handler.Append_fun(65504);//ON
+                __vCode_handler.Append_fun(OpCode.xMaster_on_list);//ON
                 foreach (string atXAddr in data.DT_bit.On_list)
                     __vCode_handler.Append_addr(atXAddr);
             }
             if (data.DT_bit.Off_list.Count > 0)
             {
-                __vCode_handler.Append_fun(65505);//OFF
+                __vCode_handler.Append_fun(OpCode.xMaster_off_list);//OFF
                 foreach (string atXAddr in data.DT_bit.Off_list)
                     __vCode_handler.Append_addr(atXAddr);
             }
             if (data.DT_bit.Toggle_list.Count > 0)
             {
-                __vCode_handler.Append_fun(65506);//Toggle
+                __vCode_handler.Append_fun(OpCode.xMaster_toggle_list);//Toggle
                 foreach (string atXAddr in data.DT_bit.Toggle_list)
                     __vCode_handler.Append_addr(atXAddr);
             }
             // Closes the bit section, and is always written even when all three lists are empty.
-            __vCode_handler.Append_fun(65519);//break;
+            __vCode_handler.Append_fun(OpCode.xMaster_end_List);//break;
 
             //3:MOVE & LOAD
             data.DT_word.Update_list();
@@ -178,7 +178,7 @@ namespace RALVAVIK.Lib.Devices.B12
                 {
                     // Every load entry repeats the action condition, so each one is a separate
                     // conditional instruction.
-                    __vCode_handler.Append_fun(65293);
+                    __vCode_handler.Append_fun(OpCode.xLoad);
                     __vCode_handler.Append_addr(actionOn);
                     // Word_load is converted to a 16-bit value; the original text is kept as the
                     // annotation.
@@ -191,7 +191,7 @@ namespace RALVAVIK.Lib.Devices.B12
             {
                 foreach (var ans in data.DT_word.Move_list)
                 {
-                    __vCode_handler.Append_fun(65294);
+                    __vCode_handler.Append_fun(OpCode.xMov);
                     __vCode_handler.Append_addr(actionOn);
                     __vCode_handler.Append_addr_word(ans.Word_input);
                     __vCode_handler.Append_addr_word(ans.Word_output);
@@ -215,7 +215,7 @@ namespace RALVAVIK.Lib.Devices.B12
                     {
                         string actionOn = __funBlockData.ActionOn + Get_inputs();
 
-                        __vCode_handler.Append_OpCode2(65282, actionOn, __funBlockData.Outputs);
+                        __vCode_handler.Append_OpCode2(OpCode.xBell, actionOn, __funBlockData.Outputs);
 
                         break;
                     }
@@ -223,7 +223,7 @@ namespace RALVAVIK.Lib.Devices.B12
                     {
                         string actionOn = __funBlockData.ActionOn + Get_inputs();
 
-                        __vCode_handler.Append_OpCode2(65281, actionOn, __funBlockData.Outputs);
+                        __vCode_handler.Append_OpCode2(OpCode.xToggle, actionOn, __funBlockData.Outputs);
 
                         break;
                     }
@@ -236,32 +236,32 @@ namespace RALVAVIK.Lib.Devices.B12
                         break;
                     }
                 case FunEnum.rs_fun:
-                    Generate_rsAlike(65291);
+                    Generate_rsAlike(OpCode.xRS);
                     break;
                 case FunEnum.and_fun:
-                    Generate_rsAlike(65296);
+                    Generate_rsAlike(OpCode.xAnd);
                     break;
                 case FunEnum.or_fun:
-                    Generate_rsAlike(65297); break;
+                    Generate_rsAlike(OpCode.X_Or); break;
                 case FunEnum.xor_fun:
-                    __vCode_handler.Append_fun(65298);
+                    __vCode_handler.Append_fun(OpCode.xXOR);
                     __vCode_handler.Append_addr(__funBlockData.Input_r);
                     __vCode_handler.Append_addr(__funBlockData.Input_s);
                     __vCode_handler.Append_addr(__funBlockData.Outputs);
                     break;
                 case FunEnum.not_fun:
-                    __vCode_handler.Append_fun(65299);
+                    __vCode_handler.Append_fun(OpCode.xNOT);
                     __vCode_handler.Append_addr(__funBlockData.Input_r);
                     __vCode_handler.Append_addr(__funBlockData.Outputs);
                     break;
                 case FunEnum.master_fun://save into output .json 
                     {//2020.11.30: outputs json字串是邊界, 再透過 tool_sfun化是有效性質判斷路徑
-                        Generate_masterAlike(65287);
+                        Generate_masterAlike(OpCode.xMaster);
                     }
                     break;
                 case FunEnum.master_toggle_fun://save into output .json 
                     {
-                        Generate_masterAlike( 65295);
+                        Generate_masterAlike( OpCode.xMaster_toggle);
                       
                     }
                     break;
@@ -271,7 +271,7 @@ namespace RALVAVIK.Lib.Devices.B12
 
                         var data = RALVAVIK.Lib.Tools.Tools_sFun.From_json<FunLoadData>(__funBlockData.Outputs);
                         // As in the master load path, the condition address follows the opcode.
-                        __vCode_handler.Append_fun(65293);
+                        __vCode_handler.Append_fun(OpCode.xLoad);
                         __vCode_handler.Append_addr(actionOn);
                         int num = Cls_numStr.ToInt16(data.Word_load);
                         __vCode_handler.Append_num(num, "data:" + data.Word_load);
@@ -285,7 +285,7 @@ namespace RALVAVIK.Lib.Devices.B12
                         string actionOn = __funBlockData.ActionOn + Get_inputs();
 
                         var data = RALVAVIK.Lib.Tools.Tools_sFun.From_json<FunMoveData>(__funBlockData.Outputs);
-                        __vCode_handler.Append_fun(65294);
+                        __vCode_handler.Append_fun(OpCode.xMov);
                         __vCode_handler.Append_addr(actionOn);
                         __vCode_handler.Append_addr_word(data.Word_input);
                         __vCode_handler.Append_addr_word(data.Word_output);
@@ -296,7 +296,7 @@ namespace RALVAVIK.Lib.Devices.B12
                     {
 
                         string strOn = __funBlockData.ActionOn + Get_inputs();
-                        __vCode_handler.Append_fun(65288);
+                        __vCode_handler.Append_fun(OpCode.xONS);
                         __vCode_handler.Append_addr(strOn);
                         __vCode_handler.Append_addr(__funBlockData.Outputs);
                     }
@@ -305,7 +305,7 @@ namespace RALVAVIK.Lib.Devices.B12
                     {
                         string actionOn = __funBlockData.ActionOn + Get_inputs();
                         var data = RALVAVIK.Lib.Tools.Tools_sFun.From_json<FunToffData>(__funBlockData.Outputs);
-                        __vCode_handler.Append_fun(65283);//TMS邏輯脈衝時間產生函式(固定輸出)
+                        __vCode_handler.Append_fun(OpCode.xTOFF);//TMS邏輯脈衝時間產生函式(固定輸出)
                         __vCode_handler.Append_addr(actionOn);
                         // Operand order is condition, entity number, preset, then output.
                         __vCode_handler.Append_num(data.AdvEntity_no, "entity no");

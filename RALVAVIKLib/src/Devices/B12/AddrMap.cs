@@ -20,9 +20,8 @@ namespace RALVAVIK.Lib.Devices.B12
                 {
                     // Throws when an operand is not a whole number, because Value is read without
                     // a check.
-                    int? addrMap = Rows[i]["Operand"].ToString().Parse_int();
                     sb.AppendLine(string.Format("{0} : {1} : 0x{2:x2}",
-                        Rows[i]["PhyAddr"].ToString(), Rows[i]["AddrType"].ToString(), addrMap.Value));
+                        Rows[i]["PhyAddr"].ToString(), Rows[i]["AddrType"].ToString(), Rows[i]["Operand"].ToString().Parse_int().Value));
                 }
                 return sb.ToString();
             }

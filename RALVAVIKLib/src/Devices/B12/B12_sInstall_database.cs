@@ -219,8 +219,7 @@ namespace RALVAVIK.Lib.Devices.B12
             Addr ret = new Addr();
             foreach (DataRow row in addrMap.Rows)
             {
-                AddrType xXaddrType = Get_addrType(row["AddrType"].ToString());
-                if (xXaddrType == addrType)
+                if (Get_addrType(row["AddrType"].ToString()) == addrType)
                 {
                     ret.Rows.Add(new object[] { row["PhyAddr"].ToString(), row["Operand"].ToString() });
                 }
@@ -1008,8 +1007,7 @@ namespace RALVAVIK.Lib.Devices.B12
         /// </summary>
         public VariableData ObjectCopy()
         {
-            VariableData xCopy = (VariableData)MemberwiseClone();
-            return xCopy;
+            return (VariableData)MemberwiseClone();
         }
     }
 
@@ -1129,8 +1127,7 @@ namespace RALVAVIK.Lib.Devices.B12
         /// </summary>
         public MsgSet ObjectCopy()
         {
-            MsgSet xCopy = (MsgSet)MemberwiseClone();
-            return xCopy;
+            return (MsgSet)MemberwiseClone();
         }
     }
 

@@ -76,8 +76,7 @@ namespace RALVAVIK.Lib.Devices.B12
                 // Throws a plain Exception, not ArgumentException as the bit lookup does.
                 throw new Exception("invalid address <" + Vari_full + ">");
             }
-            var operand = dv[0]["operand"].ToString().Parse_int(0);
-            Operand = operand;
+            Operand = dv[0]["operand"].ToString().Parse_int(0);
         }
     }
 

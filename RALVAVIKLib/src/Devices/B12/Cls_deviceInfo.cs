@@ -48,8 +48,7 @@ namespace RALVAVIK.Lib.Devices.B12
         /// </summary>
         public Cls_deviceInfo ObjectCopy()
         {
-            var rtn = (Cls_deviceInfo)(MemberwiseClone());
-            return rtn;
+            return (Cls_deviceInfo)MemberwiseClone();
         }
     }
 

@@ -18,9 +18,8 @@ namespace RALVAVIK.Lib.Devices.B12
             get
             {
                 // Reads MsgSet.CS_string, so a MsgSet set to null makes Diag throw.
-                string diag = string.Format(@"DeviceNo{0} | Name:{1} | operand:{2} |MsgSet: {3}",
+                return string.Format(@"DeviceNo{0} | Name:{1} | operand:{2} |MsgSet: {3}",
                   DeviceNo,Name, Operand,MsgSet.CS_string);
-                return diag;
             }
         }
         public GlobalVariable()

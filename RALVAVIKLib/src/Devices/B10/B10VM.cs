@@ -904,7 +904,7 @@ namespace RALVAVIK.Lib.Devices.B10
         // The count is capped at 32 words, and zero or a negative count adds nothing. Each word
         // adds 32 rows.
         int actual_soze = 32;
-        int size = Convert.ToInt32(xSize > actual_soze ? actual_soze : xSize);
+        int size = xSize > actual_soze ? actual_soze : xSize;
 
         for (int M_no = 0; M_no <= size - 1; M_no++)
           for (int i = 0; i <= 31; i++)
@@ -921,7 +921,7 @@ namespace RALVAVIK.Lib.Devices.B10
       private void AddSystemMemoary(int xSize)
       {
         int actual_soze = 32;
-        int size = Convert.ToInt32(xSize > actual_soze ? actual_soze : xSize);
+        int size = xSize > actual_soze ? actual_soze : xSize;
 
         for (int S_no = 0; S_no <= size - 1; S_no++)
           for (int i = 0; i <= 31; i++)

@@ -1190,7 +1190,7 @@ namespace RALVAVIK.Lib.Devices.B10
 			{
 				int max_block = 32; // maximum 32 blocks of user memory
 				// Block count is capped at 32; zero or a negative size adds no rows.
-				int block = Convert.ToInt32(xSize < max_block ? xSize : max_block); // maximum 32 block user memory
+				int block = xSize < max_block ? xSize : max_block; // maximum 32 block user memory
 				for (int b = 0; b <= block - 1; b++)
 				{
 					for (int bp = 0; bp <= 31; bp++)
@@ -1209,7 +1209,7 @@ namespace RALVAVIK.Lib.Devices.B10
 			private void AddSystemMemoary(int xSize)
 			{
 				int max_block = 32; // maximum 32 blocks of system memory
-				int block = Convert.ToInt32(xSize < max_block ? xSize : max_block); // maximum 32 block system memory
+				int block = xSize < max_block ? xSize : max_block; // maximum 32 block system memory
 				for (int b = 0; b <= block - 1; b++)
 				{
 					for (int bp = 0; bp <= 31; bp++)

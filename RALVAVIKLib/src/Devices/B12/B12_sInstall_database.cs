@@ -506,7 +506,7 @@ namespace RALVAVIK.Lib.Devices.B12
         {
             get
             {
-                return (int)_value / 0x10000;
+                return _value / 0x10000;
             }
         }
 

@@ -483,8 +483,7 @@ namespace RALVAVIK.Lib.Devices.B10
         int xOperand = Convert.ToInt32(dv[0]["operand"]);
 
         // The logicType column holds the enum name as text; Enum.Parse throws on any other value.
-        string aa = dv[0]["logicType"].ToString();
-        var a = (LogicType)Enum.Parse(typeof(LogicType), aa);
+        var a = (LogicType)Enum.Parse(typeof(LogicType), dv[0]["logicType"].ToString());
 
         if (a == LogicType.positiveLogic)
         {

@@ -620,10 +620,9 @@ namespace RALVAVIK.Lib.Devices.B10
 						throw new Exception("invalid address <" + xPhyAddr_full + ">");
 					}
 					int opr = Convert.ToInt32(dv[0]["operand"]);
-					string lt = dv[0]["logicType"].ToString();
 					// logicType must parse as a LogicType name or number, otherwise Enum.Parse
 					// throws.
-					var e = (LogicType)Enum.Parse(typeof(LogicType), lt);
+					var e = (LogicType)Enum.Parse(typeof(LogicType), dv[0]["logicType"].ToString());
 					// Only positiveLogic gets the plain offsets; any other logic type swaps the
 					// edge offsets and inverts the meaning of NOT: a plain address gets +32 and a
 					// "-" address gets none.

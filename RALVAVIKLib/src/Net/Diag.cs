@@ -55,9 +55,9 @@ namespace RALVAVIK.Lib.Net
                     sb.AppendLine($"\tIsTransient: {ip.IsTransient}");
                     sb.AppendLine($"\tIsDnsEligible: {ip.IsDnsEligible}");
 
-                    // The IPv4 block runs only when the wrapper reports IsIPAddressX; an address
+                    // The IPv4 block runs only when the wrapper reports IsIPv4Address; an address
                     // failing both checks prints just the common lines above.
-                    if (ip2.IsIPAddressX)
+                    if (ip2.IsIPv4Address)
                     {
                         sb.AppendLine($"\tIsIPv4LinkLocal: {ip2.IsIPv4LinkLocal}");
                         sb.AppendLine($"\tIsIPv4Loopback: {ip2.IsIPv4LoopBack}");

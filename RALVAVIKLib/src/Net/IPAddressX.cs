@@ -70,7 +70,7 @@ namespace RALVAVIK.Lib.Net
             get { return addr[0] == 0 && addr[1] == 0 && addr[2] == 0 && addr[15] == 1; }
         }
 
-        public bool IsIPAddressX
+        public bool IsIPv4Address
         {
             get { return addr.Length == 4; }
         }
@@ -87,7 +87,7 @@ namespace RALVAVIK.Lib.Net
         {
             get
             {
-                return IsIPAddressX && !IsIPv4LoopBack && !IsIPv4LinkLocal && IsIPv4PrivateIntranet;
+                return IsIPv4Address && !IsIPv4LoopBack && !IsIPv4LinkLocal && IsIPv4PrivateIntranet;
             }
         }
 

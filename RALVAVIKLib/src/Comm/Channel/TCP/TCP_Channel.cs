@@ -87,7 +87,7 @@ namespace RALVAVIK.Lib.Comm.Channel.TCP
                   .GetActiveTcpConnections()
                   .SingleOrDefault(x => x.LocalEndPoint.Equals(_tcp.Socket.Client.LocalEndPoint));
 
-                return (TcpState)(tcpConnInfo != null ? tcpConnInfo.State : TcpState.Unknown);
+                return tcpConnInfo != null ? tcpConnInfo.State : TcpState.Unknown;
             }
         }
 

@@ -113,7 +113,7 @@ namespace RALVAVIK.Lib.Comm.Modbus.Bxn
             DataFrame.Frame[5] = Modbus_Functions.Fun16;
             DataFrame.Frame[6] = (byte)(startingRegister >> 8);
             DataFrame.Frame[7] = (byte)(startingRegister & 0x0FF);
-            DataFrame.Frame[8] = (byte)(0);
+            DataFrame.Frame[8] = 0;
             DataFrame.Frame[9] = 1;
             DataFrame.Frame[10] = 2;
             DataFrame.Frame[11] = (byte)(registerValue >> 8);
@@ -198,7 +198,7 @@ namespace RALVAVIK.Lib.Comm.Modbus.Bxn
             Frame[8] = Modbus_Functions.Fun16;
             Frame[9] = (byte)(startingRegister >> 8);
             Frame[10] = (byte)(startingRegister & 0x0FF);
-            Frame[11] = (byte)(0);
+            Frame[11] = 0;
             Frame[12] = 1;
             Frame[13] = 2;
             Frame[14] = (byte)(registerValue >> 8);

@@ -164,7 +164,7 @@ namespace Lib.Comm.Modbus.Bxn
                             else
                             {
                                 nextMsg.SendOutTimes++;
-                                tReturn = (ClsDataFrame)nextMsg.DataFrame.ObjectCopy();
+                                tReturn = nextMsg.DataFrame.ObjectCopy();
                                 // Station 0 messages are sent once, counted OK straight away and
                                 // not re-queued.
                                 if (nextMsg.DataFrame.Frame[0] == 0)

@@ -135,8 +135,7 @@ namespace RALVAVIK.Lib.Database
         public static string DateLiteral(int mYear, int mMonth, int mDay)
         {
             //MySQL
-            string Str = string.Format("{0:D4}{1:D2}{2:D2}", mYear, mMonth, mDay);
-            return Str;
+            return string.Format("{0:D4}{1:D2}{2:D2}", mYear, mMonth, mDay);
         }
 
         public static string DateLiteral(string xShortDateString)
@@ -150,8 +149,7 @@ namespace RALVAVIK.Lib.Database
         public static string TimeLiteral(DateTime AA)
         {
             //MySQL
-            string Str = string.Format("{0:D2}{1:D2}{2:D2}", AA.Hour, AA.Minute, AA.Second);
-            return Str;
+            return string.Format("{0:D2}{1:D2}{2:D2}", AA.Hour, AA.Minute, AA.Second);
         }
 
         public static string DateTimeLiteral(DateTime AA)

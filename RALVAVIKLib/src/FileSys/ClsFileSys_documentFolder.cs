@@ -13,8 +13,7 @@ namespace RALVAVIK.Lib.FileSys
         public static string GetFileName_fullPath(string myDoc_subFolder, string fileName)
         {
             ClsFileSys_documentFolder config1 = new ClsFileSys_documentFolder(myDoc_subFolder, fileName);
-            string config1_fullPath = config1.Filename_fullPath;
-            return config1_fullPath;
+            return config1.Filename_fullPath;
         }
 
         public ClsFileSys_documentFolder(string myDoc_subFoler, string filename)

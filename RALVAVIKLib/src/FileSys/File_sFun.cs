@@ -75,8 +75,7 @@ namespace RALVAVIK.Lib.FileSys
             string rootName = Path.GetFileNameWithoutExtension(src_fullPath);   // without extension
             if (string.IsNullOrWhiteSpace(xExtension)) xExtension = Path.GetExtension(src_fullPath);
             else if (!xExtension.Contains(".")) xExtension = "." + xExtension;
-            string out_fullPath = Path.Combine(dirname, rootName + xSuffix + xExtension);
-            return out_fullPath;
+            return Path.Combine(dirname, rootName + xSuffix + xExtension);
         }
 
     }

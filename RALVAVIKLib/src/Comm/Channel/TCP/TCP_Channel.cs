@@ -231,8 +231,7 @@ namespace RALVAVIK.Lib.Comm.Channel.TCP
 
                 // The expected length argument is not used by ReceiveAsync; SkimMessage reads it
                 // from txFrame.
-                var ret2 = await ReceiveAsync(txFrame, rxFrame,txFrame.Expected_reply_length,2);
-                return ret2;
+                return await ReceiveAsync(txFrame, rxFrame,txFrame.Expected_reply_length,2);
             }
             catch
             {

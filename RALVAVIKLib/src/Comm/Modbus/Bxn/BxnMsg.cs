@@ -274,10 +274,10 @@ namespace RALVAVIK.Lib.Comm.Modbus.Bxn
         /// </summary>
         public int[] SendMsg { get; set; }  // 0..sendOut-1: No. of receive of it; sendOutTimes_max: No. of send out more than that
 
-        public StationCounter(int stationNo_max, int sendOutTimes_max)
+        public StationCounter(int stationNo, int sendOutTimes_max)
         {
-            // Holds the highest station number passed in, not one station's address.
-            StationNo = stationNo_max;
+            // The station this counter is for: StationCounters passes each index of its array.
+            StationNo = stationNo;
             TotalMsg = 0;
             OKMsg = 0;
             FailMsg = 0;

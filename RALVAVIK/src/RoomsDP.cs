@@ -65,8 +65,8 @@ namespace RALVAVIK
                     int rowCount, colCount;
                     // Grid size comes from device info; at least 2 columns are needed, because the
                     // title spans two.
-                    rowCount = XroomsDP.XB10.XInfo.Grid_rowCount;
-                    colCount = XroomsDP.XB10.XInfo.Grid_colCount;
+                    rowCount = XroomsDP.XMainz.XInfo.Grid_rowCount;
+                    colCount = XroomsDP.XMainz.XInfo.Grid_colCount;
 
                     var mainGrid = new Grid();
                     for (int r = 0; r < rowCount; r++)
@@ -118,24 +118,24 @@ namespace RALVAVIK
     public class RoomsDP : CarouselPage
     {
         #region private 
-        private Mainz _B10;
+        private Mainz _mainz;
         #endregion
 
         #region public 
-        public Mainz XB10 { get { return _B10; } }
-        public RoomsPM XroomsPM { get { return _B10.XroomsPM; } }
-        public RootPage XrootPage { get { return _B10.XrootPage; } }
+        public Mainz XMainz { get { return _mainz; } }
+        public RoomsPM XroomsPM { get { return _mainz.XroomsPM; } }
+        public RootPage XrootPage { get { return _mainz.XrootPage; } }
         public string XPageNumberInTitle { get; set; }
         
         #endregion
-        public RoomsDP(string title, Mainz B10)
+        public RoomsDP(string title, Mainz xMainz)
         {
             Title = title;
-            _B10 = B10;
+            _mainz = xMainz;
 
 
             // enumerate RoomsPM, build ui elements and add them into Content Page.
-            var _roomsPM = _B10.XroomsPM;
+            var _roomsPM = _mainz.XroomsPM;
             for (int i = 0; i < _roomsPM.Count; i++)
             {
                 // GridViewPage_sp rooms are not handled here; they fall to the predefined-name

@@ -27,7 +27,7 @@ namespace RALVAVIK
             _pm = roomPM;
             Title = _pm.Title;
 
-            var l = _pm as System.Collections.Generic.List<IRoomVW>;
+            var l = _pm;
             switch (_pm.PageType)
             {
                 case PageTypeEnum.StdPage:

@@ -19,7 +19,7 @@ namespace RALVAVIK
 		{
 			_mainz = new Mainz(this);
 			MenuPage menuPage = new MenuPage(this);
-			navigationPage = new NavigationPage((Xamarin.Forms.Page)_mainz.XroomsDP);
+			navigationPage = new NavigationPage(_mainz.XroomsDP);
 
 			// Only Android gets the secondary menu actions; iOS and other platforms get none.
 			switch (Device.RuntimePlatform)
@@ -151,7 +151,7 @@ namespace RALVAVIK
 			// Not awaited, so the pop may still be running when the current room is set below.
 			navigationPage.PopToRootAsync(false);
 
-			((MultiPage<ContentPage>)importantPage).CurrentPage = ((MultiPage<ContentPage>)importantPage).Children.ElementAt(room_idx);
+			importantPage.CurrentPage = importantPage.Children.ElementAt(room_idx);
 
 		}
 	}

@@ -84,8 +84,7 @@ namespace RALVAVIK
             {
                 // The index is read when the menu is opened, so earlier moves or deletes are taken
                 // into account.
-                var _index = roomPM.IndexOf(view);
-                await _rootPage.Navigation.PushModalAsync(new MoveView(_rootPage, roomPM, _index));
+                await _rootPage.Navigation.PushModalAsync(new MoveView(_rootPage, roomPM, roomPM.IndexOf(view)));
             };
             if (view.XContextAction != null)
                 view.XContextAction.Add(menuMove);

@@ -178,8 +178,7 @@ namespace RALVAVIK
             int ret1 = _configStorage.SaveConfig();
             if (ret1 != 0)
             {
-                CP_DiagPage cp_temp = new CP_DiagPage("error on saveConfig");
-                await XrootPage.Navigation.PushModalAsync(cp_temp);
+                await XrootPage.Navigation.PushModalAsync(new CP_DiagPage("error on saveConfig"));
                 XrootPage.IsPresented = false;
                 return 0;
             }

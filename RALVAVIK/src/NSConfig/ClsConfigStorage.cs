@@ -34,8 +34,7 @@ namespace RALVAVIK.NSConfig
         {
             get
             {
-                string[] files = Directory.GetFiles(this.CurrentFolder);
-                return files;
+                return Directory.GetFiles(this.CurrentFolder);
             }
         }
 
@@ -179,8 +178,7 @@ namespace RALVAVIK.NSConfig
         public RoomsPM XGet_RoomsPM( Mainz xMainz )
         {
             // it is necessary to use Task.Run because in ctor, there will be an exception
-            var t1 = Task.Run(async () => await XGet_RoomsPM_Async(xMainz).ConfigureAwait(false));
-            return t1.Result;
+            return Task.Run(async () => await XGet_RoomsPM_Async(xMainz).ConfigureAwait(false)).Result;
         }
 
         /// <summary>

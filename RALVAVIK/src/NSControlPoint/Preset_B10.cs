@@ -90,7 +90,7 @@ namespace RALVAVIK.NSControlPoint
             string backgroundColor,
             string textColor)
         {
-            var _ret = new ClsControlPoint()
+            return new ClsControlPoint()
             {
                 XType = ControlPoint_Types.SwipePushButtonType,
                 XTitle = xTitle,
@@ -105,7 +105,6 @@ namespace RALVAVIK.NSControlPoint
                 XBackgroundColor_scheme = backgroundColor,
                 XTextColor_scheme = textColor
             };
-            return _ret;
         }
 
         /// <summary>

@@ -41,9 +41,7 @@ namespace RALVAVIK.NSInfo
             {
                 // One row per 220 units of height, minus one. For example, a height of 1100 gives
                 // 5 - 1 = 4 rows; heights below 440 give zero or a negative count.
-                var i =
-                    (int)(DeviceDisplay.MainDisplayInfo.Height / 220) - 1;
-                return i;
+                return (int)(DeviceDisplay.MainDisplayInfo.Height / 220) - 1;
             }
         }
         public int Grid_colCount

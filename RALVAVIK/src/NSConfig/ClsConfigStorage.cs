@@ -172,8 +172,7 @@ namespace RALVAVIK.NSConfig
 
 
         /// <summary>
-        /// Blocks the caller until the rooms are built. The existing comment gives why Task.Run is
-        /// used.
+        /// Blocks the caller until the rooms are built.
         /// </summary>
         public RoomsPM XGet_RoomsPM( Mainz xMainz )
         {

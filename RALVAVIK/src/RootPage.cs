@@ -132,8 +132,8 @@ namespace RALVAVIK
 			{
 				// Reads the room index currently shown so a rebuild keeps the user on the same
 				// room.
-				RoomDP roomsDP = (RoomDP)((RoomsDP)navigationPage.CurrentPage).CurrentPage;
-				Set_homepage(roomsDP.Indx);
+				RoomDP roomDP = (RoomDP)((RoomsDP)navigationPage.CurrentPage).CurrentPage;
+				Set_homepage(roomDP.Indx);
 			}
 			catch
 			{
@@ -145,13 +145,13 @@ namespace RALVAVIK
 		{
 			// Builds a fresh rooms page and puts it beneath the current root, then pops to it, so
 			// the stack always ends with exactly one rooms page.
-			RoomsDP importantPage = _mainz.GenerateRoomsDP();
+			RoomsDP roomsPage = _mainz.GenerateRoomsDP();
 			Page exPage = navigationPage.Navigation.NavigationStack.First();
-			navigationPage.Navigation.InsertPageBefore(importantPage, exPage);
+			navigationPage.Navigation.InsertPageBefore(roomsPage, exPage);
 			// Not awaited, so the pop may still be running when the current room is set below.
 			navigationPage.PopToRootAsync(false);
 
-			importantPage.CurrentPage = importantPage.Children.ElementAt(room_idx);
+			roomsPage.CurrentPage = roomsPage.Children.ElementAt(room_idx);
 
 		}
 	}

@@ -28,12 +28,11 @@ namespace RALVAVIK
                 await _rootPage.Navigation.PushModalAsync(new CP_Edit_title(_rootPage.XMainz, this));
             };
 
-            // Named right but assigned to LeftItems, so the Edit action appears on a left-to-right
-            // swipe.
-            var rightSwipeItems = new List<SwipeItem> { editItem };
+            // Assigned to LeftItems, so the Edit action appears on a left-to-right swipe.
+            var leftSwipeItems = new List<SwipeItem> { editItem };
             XSwipeView = new SwipeView
             {
-                LeftItems = new SwipeItems(rightSwipeItems),
+                LeftItems = new SwipeItems(leftSwipeItems),
                 Content = this,
             };
         }
